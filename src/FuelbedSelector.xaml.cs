@@ -18,9 +18,9 @@ using Microsoft.Win32;
 
 using Com.StellmanGreene.CSVReader;
 using FFT.Editor;
-using FFT.Editor.EditorUtils;
+using static FFT.Editor.EditorUtils;
 
-using KV = FFT.KeyValueClass;
+using KeyValueClass = FFT.KV;
 using System.Reflection;
 
 namespace FFT
@@ -638,7 +638,7 @@ namespace FFT
             {
                 // Each generated number is added to IDsExisting before the next pass, so later
                 // calls cannot return the same number again.
-                FuelbedNumber fbNumberNext = FuelbedNumberFormManager.GetFbNumber(baseFuelbedNumber, IDsExisting);
+                FuelbedNumber fbNumberNext = EditorUtils.GetFbNumber(baseFuelbedNumber, IDsExisting);
 
                 // Add new fuelbed number to HashSet of existing fuelbeds
                 IDsExisting.Add(fbNumberNext.GetComposite());
@@ -708,7 +708,7 @@ namespace FFT
                 HashSet<string> IDsExisting = _creator.FuelbedIDs;
                 HashSet<string> existingFilenames = GetExistingFuelbedFilenames();
 
-                FuelbedNumber fbNumberNext = FuelbedNumberFormManager.GetFbNumber(baseFuelbedNumber, IDsExisting);
+                FuelbedNumber fbNumberNext = EditorUtils.GetFbNumber(baseFuelbedNumber, IDsExisting);
                 IDsExisting.Add(fbNumberNext.GetComposite());
                 baseModel["/FCCS_file/fuelbed_number"] = fbNumberNext.GetComposite();
 

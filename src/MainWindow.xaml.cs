@@ -144,11 +144,16 @@ namespace FFT
             string path = "";
             if (!WindowUtils.JavaOnPath("java"))
             {
-                path = WindowUtils.FindJavaExe();
-                // An empty result means no java was found, and nothing is saved.
-                if (path.Count() > 0)
+                // A JavaHome saved in FFT.xml, by hand or by an earlier search, is used first.
+                path = WindowUtils.GetAppConfigElement(Constants.CONFIG_JAVA_PATH);
+                if (path.Count() == 0)
                 {
-                    WindowUtils.SaveConfigElement(Constants.CONFIG_JAVA_PATH, path);
+                    path = WindowUtils.FindJavaExe();
+                    // An empty result means no java was found, and nothing is saved.
+                    if (path.Count() > 0)
+                    {
+                        WindowUtils.SaveConfigElement(Constants.CONFIG_JAVA_PATH, path);
+                    }
                 }
             }
             return path;

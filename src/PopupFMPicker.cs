@@ -35,10 +35,10 @@ namespace FFT
             this.DoValidation = true;
             this.predicate = predicate;
         }
-        public PropertyProxy(bool valid, string origValue, Func<string, string> predicate)
+        public PropertyProxy(bool isEditable, string original, Func<string, string> predicate)
         {
-            this.valid = valid;
-            _origValue = origValue;
+            this.valid = isEditable;
+            _origValue = original;
             this.DoValidation = true;
             this.predicate = predicate;
         }

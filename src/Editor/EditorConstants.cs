@@ -1,16 +1,11 @@
-using FFT.Editor.Dialog;
-using FFT.Editor.Dialog.SubDialog;
-using FFT.Model;
 using System.Collections.Generic;
 using System.Linq;
 using System.Runtime.Serialization.Json;
-using FFT.Editor.Model;
 using System.Windows;
 using System.Windows.Media;
 using System.Threading;
 using System.ComponentModel;
 using System.Windows.Controls;
-using FFT.Editor.JsonUtil;
 
 namespace FFT.Editor
 {

@@ -21,21 +21,21 @@ namespace FFT.Editor
         {
 
             // Determine the units for Midstory Height from the first fatValue
-            string DescUnits = FFT.Editor.Conversions.GetUnitString(isMetric, fb.GetFatValue("/FCCS_file/fuelbed/canopy/trees/midstory/height").Attrs.Find(x => x.Name.LocalName == "unit").Value);
+            string DescUnits = FFT.Conversions.GetUnitString(isMetric, fb.GetFatValue("/FCCS_file/fuelbed/canopy/trees/midstory/height").Attrs.Find(x => x.Name.LocalName == "unit").Value);
             // Labels come only from the fuelbed passed in, which is the first in the list, so
             // every row shares them. fbs.First() throws on an empty list.
             this._unitLookup.Add("Height", DescUnits);
 
             // Determine the units for Midstory Height_to_live_crown from the first fatValue 
-            DescUnits = FFT.Editor.Conversions.GetUnitString(isMetric, fb.GetFatValue("/FCCS_file/fuelbed/canopy/trees/midstory/height_to_live_crown").Attrs.Find(x => x.Name.LocalName == "unit").Value);
+            DescUnits = FFT.Conversions.GetUnitString(isMetric, fb.GetFatValue("/FCCS_file/fuelbed/canopy/trees/midstory/height_to_live_crown").Attrs.Find(x => x.Name.LocalName == "unit").Value);
             this._unitLookup.Add("HLC", DescUnits);
 
             // Determine the units for Midstory Density from the first fatValue
-            DescUnits = FFT.Editor.Conversions.GetUnitString(isMetric, fb.GetFatValue("/FCCS_file/fuelbed/canopy/trees/midstory/stem_density").Attrs.Find(x => x.Name.LocalName == "unit").Value);
+            DescUnits = FFT.Conversions.GetUnitString(isMetric, fb.GetFatValue("/FCCS_file/fuelbed/canopy/trees/midstory/stem_density").Attrs.Find(x => x.Name.LocalName == "unit").Value);
             this._unitLookup.Add("Density", DescUnits);
 
             // Determine the units for Midstory DBH from the first fatValue
-            DescUnits = FFT.Editor.Conversions.GetUnitString(isMetric, fb.GetFatValue("/FCCS_file/fuelbed/canopy/trees/midstory/diameter_at_breast_height").Attrs.Find(x => x.Name.LocalName == "unit").Value);
+            DescUnits = FFT.Conversions.GetUnitString(isMetric, fb.GetFatValue("/FCCS_file/fuelbed/canopy/trees/midstory/diameter_at_breast_height").Attrs.Find(x => x.Name.LocalName == "unit").Value);
             this._unitLookup.Add("DBH", DescUnits);
         }
 
@@ -106,23 +106,23 @@ namespace FFT.Editor
                         {
                             // Edited heights are in display units and go back to stored units. In
                             // metric mode, 10 m is written as about 32.8 ft.
-                            fb["/FCCS_file/fuelbed/canopy/trees/midstory/height"] = FFT.Editor.Conversions.MeterToFeet(_isMetric, row.Height);
+                            fb["/FCCS_file/fuelbed/canopy/trees/midstory/height"] = FFT.Conversions.MeterToFeet(_isMetric, row.Height);
                         }
                         if (changedIndices[3])
                         {
-                            fb["/FCCS_file/fuelbed/canopy/trees/midstory/height_to_live_crown"] = FFT.Editor.Conversions.MeterToFeet(_isMetric, row.HtToLiveCrown);
+                            fb["/FCCS_file/fuelbed/canopy/trees/midstory/height_to_live_crown"] = FFT.Conversions.MeterToFeet(_isMetric, row.HtToLiveCrown);
                         }
                         if (changedIndices[4])
                         {
                             // In metric mode, density goes back from per hectare to per acre: 100
                             // stems/ha becomes about 40.5 stems/ac.
-                            fb["/FCCS_file/fuelbed/canopy/trees/midstory/stem_density"] = FFT.Editor.Conversions.NumberPerHectareToNumberPerAcre(_isMetric, row.StemDensity);
+                            fb["/FCCS_file/fuelbed/canopy/trees/midstory/stem_density"] = FFT.Conversions.NumberPerHectareToNumberPerAcre(_isMetric, row.StemDensity);
                         }
                         if (changedIndices[5])
                         {
                             // In metric mode, DBH goes back from centimetres to inches: 25.4 cm
                             // becomes 10 in.
-                            fb["/FCCS_file/fuelbed/canopy/trees/midstory/diameter_at_breast_height"] = FFT.Editor.Conversions.CmToInches(_isMetric, row.DBH);
+                            fb["/FCCS_file/fuelbed/canopy/trees/midstory/diameter_at_breast_height"] = FFT.Conversions.CmToInches(_isMetric, row.DBH);
                         }
                         if (changedIndices[6])
                         {

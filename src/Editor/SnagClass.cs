@@ -162,19 +162,19 @@ namespace FFT.Editor
                         {
                             // Written to the class chosen at construction. In metric mode, 10 m
                             // goes back as about 32.8 ft.
-                            fb[_xpathHeight] = FFT.Editor.Conversions.MeterToFeet(_isMetric, row.Height);
+                            fb[_xpathHeight] = FFT.Conversions.MeterToFeet(_isMetric, row.Height);
                         }
 
                         if (changedIndices[2])
                         {
                             // In metric mode, 100 stems/ha goes back as about 40.5 stems/ac.
-                            fb[_xpathDensity] = FFT.Editor.Conversions.NumberPerHectareToNumberPerAcre(_isMetric, row.StemDensity);
+                            fb[_xpathDensity] = FFT.Conversions.NumberPerHectareToNumberPerAcre(_isMetric, row.StemDensity);
                         }
 
                         if (changedIndices[3])
                         {
                             // In metric mode, 25.4 cm goes back as 10 in.
-                            fb[_xpathDiameter] = FFT.Editor.Conversions.CmToInches(_isMetric, row.DBH);
+                            fb[_xpathDiameter] = FFT.Conversions.CmToInches(_isMetric, row.DBH);
                         }
 
                         if (changedIndices[4])
@@ -192,13 +192,13 @@ namespace FFT.Editor
         /// </summary>
         private void InitLookup(bool isMetric, Fuelbed fb)
         {
-            string DescUnits = FFT.Editor.Conversions.GetUnitString(isMetric, fb.GetFatValue(_xpathHeight).Attrs.Find(x => x.Name.LocalName == "unit").Value);
+            string DescUnits = FFT.Conversions.GetUnitString(isMetric, fb.GetFatValue(_xpathHeight).Attrs.Find(x => x.Name.LocalName == "unit").Value);
             this._unitLookup.Add("Height", DescUnits);
 
-            DescUnits = FFT.Editor.Conversions.GetUnitString(isMetric, fb.GetFatValue(_xpathDensity).Attrs.Find(x => x.Name.LocalName == "unit").Value);
+            DescUnits = FFT.Conversions.GetUnitString(isMetric, fb.GetFatValue(_xpathDensity).Attrs.Find(x => x.Name.LocalName == "unit").Value);
             this._unitLookup.Add("Density", DescUnits);
 
-            DescUnits = FFT.Editor.Conversions.GetUnitString(isMetric, fb.GetFatValue(_xpathDiameter).Attrs.Find(x => x.Name.LocalName == "unit").Value);
+            DescUnits = FFT.Conversions.GetUnitString(isMetric, fb.GetFatValue(_xpathDiameter).Attrs.Find(x => x.Name.LocalName == "unit").Value);
             this._unitLookup.Add("DBH", DescUnits);
         }
 

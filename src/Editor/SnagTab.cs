@@ -114,21 +114,21 @@ namespace FFT.Editor
         private void InitLookup(bool isMetric, Fuelbed fb)
         {
             // Determine the units for Snag Height from the first fatValue
-            string DescUnits = FFT.Editor.Conversions.GetUnitString(isMetric, fb.GetFatValue("/FCCS_file/fuelbed/canopy/snags/class_1_conifers_with_foliage/height").Attrs.Find(x => x.Name.LocalName == "unit").Value);
+            string DescUnits = FFT.Conversions.GetUnitString(isMetric, fb.GetFatValue("/FCCS_file/fuelbed/canopy/snags/class_1_conifers_with_foliage/height").Attrs.Find(x => x.Name.LocalName == "unit").Value);
             // Labels are read from the first fuelbed only and apply to every row.
             this._unitLookup.Add("Height", DescUnits);
 
             // Determine the units for Snag HeightToCrownBase from the first fatValue 
-            DescUnits = FFT.Editor.Conversions.GetUnitString(isMetric, fb.GetFatValue("/FCCS_file/fuelbed/canopy/snags/class_1_conifers_with_foliage/height_to_crown_base").Attrs.Find(x => x.Name.LocalName == "unit").Value);
+            DescUnits = FFT.Conversions.GetUnitString(isMetric, fb.GetFatValue("/FCCS_file/fuelbed/canopy/snags/class_1_conifers_with_foliage/height_to_crown_base").Attrs.Find(x => x.Name.LocalName == "unit").Value);
             // Keyed "HCB" here, where the tree layers use "HLC".
             this._unitLookup.Add("HCB", DescUnits);
 
             // Determine the units for Snag Density from the first fatValue
-            DescUnits = FFT.Editor.Conversions.GetUnitString(isMetric, fb.GetFatValue("/FCCS_file/fuelbed/canopy/snags/class_1_conifers_with_foliage/stem_density").Attrs.Find(x => x.Name.LocalName == "unit").Value);
+            DescUnits = FFT.Conversions.GetUnitString(isMetric, fb.GetFatValue("/FCCS_file/fuelbed/canopy/snags/class_1_conifers_with_foliage/stem_density").Attrs.Find(x => x.Name.LocalName == "unit").Value);
             this._unitLookup.Add("Density", DescUnits);
 
             // Determine the units for Snag DBH from the first fatValue
-            DescUnits = FFT.Editor.Conversions.GetUnitString(isMetric, fb.GetFatValue("/FCCS_file/fuelbed/canopy/snags/class_1_conifers_with_foliage/diameter").Attrs.Find(x => x.Name.LocalName == "unit").Value);
+            DescUnits = FFT.Conversions.GetUnitString(isMetric, fb.GetFatValue("/FCCS_file/fuelbed/canopy/snags/class_1_conifers_with_foliage/diameter").Attrs.Find(x => x.Name.LocalName == "unit").Value);
             // The stored element is "diameter", but the label is keyed "DBH" like the other tabs.
             this._unitLookup.Add("DBH", DescUnits);
         }
@@ -201,21 +201,21 @@ namespace FFT.Editor
                         {
                             // In metric mode, heights go back to feet: 10 m is written as about
                             // 32.8 ft.
-                            fb["/FCCS_file/fuelbed/canopy/snags/class_1_conifers_with_foliage/height"] = FFT.Editor.Conversions.MeterToFeet(_isMetric, row.Height);
+                            fb["/FCCS_file/fuelbed/canopy/snags/class_1_conifers_with_foliage/height"] = FFT.Conversions.MeterToFeet(_isMetric, row.Height);
                         }
                         if (changedIndices[3])
                         {
-                            fb["/FCCS_file/fuelbed/canopy/snags/class_1_conifers_with_foliage/height_to_crown_base"] = FFT.Editor.Conversions.MeterToFeet(_isMetric, row.HtToCrownBase);
+                            fb["/FCCS_file/fuelbed/canopy/snags/class_1_conifers_with_foliage/height_to_crown_base"] = FFT.Conversions.MeterToFeet(_isMetric, row.HtToCrownBase);
                         }
                         if (changedIndices[4])
                         {
                             // In metric mode, 100 stems/ha is written as about 40.5 stems/ac.
-                            fb["/FCCS_file/fuelbed/canopy/snags/class_1_conifers_with_foliage/stem_density"] = FFT.Editor.Conversions.NumberPerHectareToNumberPerAcre(_isMetric, row.StemDensity);
+                            fb["/FCCS_file/fuelbed/canopy/snags/class_1_conifers_with_foliage/stem_density"] = FFT.Conversions.NumberPerHectareToNumberPerAcre(_isMetric, row.StemDensity);
                         }
                         if (changedIndices[5])
                         {
                             // Written to "diameter". In metric mode, 25.4 cm becomes 10 in.
-                            fb["/FCCS_file/fuelbed/canopy/snags/class_1_conifers_with_foliage/diameter"] = FFT.Editor.Conversions.CmToInches(_isMetric, row.DBH);
+                            fb["/FCCS_file/fuelbed/canopy/snags/class_1_conifers_with_foliage/diameter"] = FFT.Conversions.CmToInches(_isMetric, row.DBH);
                         }
                         if (changedIndices[6])
                         {

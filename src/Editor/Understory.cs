@@ -116,21 +116,21 @@ namespace FFT.Editor
         private void InitLookup(bool isMetric, Fuelbed fb)
         {
             // Determine the units for Understory Height from the first fatValue
-            string DescUnits = FFT.Editor.Conversions.GetUnitString(isMetric, fb.GetFatValue("/FCCS_file/fuelbed/canopy/trees/understory/height").Attrs.Find(x => x.Name.LocalName == "unit").Value);
+            string DescUnits = FFT.Conversions.GetUnitString(isMetric, fb.GetFatValue("/FCCS_file/fuelbed/canopy/trees/understory/height").Attrs.Find(x => x.Name.LocalName == "unit").Value);
             // Labels come only from the first fuelbed in the list and are shared by all rows. The
             // constructor's fbs.First() throws on an empty list.
             this._unitLookup.Add("Height", DescUnits);
 
             // Determine the units for Understory Height_to_live_crown from the first fatValue 
-            DescUnits = FFT.Editor.Conversions.GetUnitString(isMetric, fb.GetFatValue("/FCCS_file/fuelbed/canopy/trees/understory/height_to_live_crown").Attrs.Find(x => x.Name.LocalName == "unit").Value);
+            DescUnits = FFT.Conversions.GetUnitString(isMetric, fb.GetFatValue("/FCCS_file/fuelbed/canopy/trees/understory/height_to_live_crown").Attrs.Find(x => x.Name.LocalName == "unit").Value);
             this._unitLookup.Add("HLC", DescUnits);
 
             // Determine the units for Understory Density from the first fatValue
-            DescUnits = FFT.Editor.Conversions.GetUnitString(isMetric, fb.GetFatValue("/FCCS_file/fuelbed/canopy/trees/understory/stem_density").Attrs.Find(x => x.Name.LocalName == "unit").Value);
+            DescUnits = FFT.Conversions.GetUnitString(isMetric, fb.GetFatValue("/FCCS_file/fuelbed/canopy/trees/understory/stem_density").Attrs.Find(x => x.Name.LocalName == "unit").Value);
             this._unitLookup.Add("Density", DescUnits);
 
             // Determine the units for Understory DBH from the first fatValue
-            DescUnits = FFT.Editor.Conversions.GetUnitString(isMetric, fb.GetFatValue("/FCCS_file/fuelbed/canopy/trees/understory/diameter_at_breast_height").Attrs.Find(x => x.Name.LocalName == "unit").Value);
+            DescUnits = FFT.Conversions.GetUnitString(isMetric, fb.GetFatValue("/FCCS_file/fuelbed/canopy/trees/understory/diameter_at_breast_height").Attrs.Find(x => x.Name.LocalName == "unit").Value);
             this._unitLookup.Add("DBH", DescUnits);
         }
 
@@ -202,25 +202,25 @@ namespace FFT.Editor
                         {
                             // Edited values are in display units and are converted back to the
                             // stored units. In metric mode, 10 m is written as about 32.8 ft.
-                            fb["/FCCS_file/fuelbed/canopy/trees/understory/height"] = FFT.Editor.Conversions.MeterToFeet(_isMetric, row.Height);
+                            fb["/FCCS_file/fuelbed/canopy/trees/understory/height"] = FFT.Conversions.MeterToFeet(_isMetric, row.Height);
                         }
 
                         if (changedIndices[3])
                         {
-                            fb["/FCCS_file/fuelbed/canopy/trees/understory/height_to_live_crown"] = FFT.Editor.Conversions.MeterToFeet(_isMetric, row.HtToLiveCrown);
+                            fb["/FCCS_file/fuelbed/canopy/trees/understory/height_to_live_crown"] = FFT.Conversions.MeterToFeet(_isMetric, row.HtToLiveCrown);
                         }
 
                         if (changedIndices[4])
                         {
                             // In metric mode, density goes from per hectare back to per acre: 100
                             // stems/ha becomes about 40.5 stems/ac.
-                            fb["/FCCS_file/fuelbed/canopy/trees/understory/stem_density"] = FFT.Editor.Conversions.NumberPerHectareToNumberPerAcre(_isMetric, row.StemDensity);
+                            fb["/FCCS_file/fuelbed/canopy/trees/understory/stem_density"] = FFT.Conversions.NumberPerHectareToNumberPerAcre(_isMetric, row.StemDensity);
                         }
 
                         if (changedIndices[5])
                         {
                             // In metric mode, 25.4 cm of DBH is written as 10 in.
-                            fb["/FCCS_file/fuelbed/canopy/trees/understory/diameter_at_breast_height"] = FFT.Editor.Conversions.CmToInches(_isMetric, row.DBH);
+                            fb["/FCCS_file/fuelbed/canopy/trees/understory/diameter_at_breast_height"] = FFT.Conversions.CmToInches(_isMetric, row.DBH);
                         }
 
                         if (changedIndices[6])
