@@ -94,7 +94,7 @@ namespace FFT
                 lowPassFilter.Add(val);
             }
 
-            int index = 0;
+            int index = dt.Rows.Count;
             // Cut level as a share of the CO2 peak. With a peak of 200 and a threshold of 0.05,
             // the cut is at the first scanned row whose CO2 is below 10.
             double primaryThreshold = sum * threshold;
@@ -111,7 +111,7 @@ namespace FFT
             }
 
             // Keeps only the rows before the first one below the cut; that row and everything
-            // after it are dropped.
+            // after it are dropped. With no cut every row is kept.
             return dt.AsEnumerable().Take(index).CopyToDataTable();
         }
     }
