@@ -1,0 +1,148 @@
+using System;
+using System.Data;
+using System.IO;
+using System.Reflection;
+using FFT;
+using Xunit;
+
+namespace FFT.Tests
+{
+    public class ScenarioTests
+    {
+        [Fact]
+        public void SavedScenarioIsReadBackWithEveryMember()
+        {
+            EnvironmentalVariablesScenario ev = new EnvironmentalVariablesScenario("Dry: late fall");
+            FieldInfo[] fields = typeof(EnvironmentalVariablesScenario).GetFields();
+            foreach (FieldInfo f in fields)
+            {
+                if (f.Name != "evName" && f.FieldType == typeof(string)) f.SetValue(ev, f.Name + "1");
+            }
+            string file = Path.Combine(Path.GetTempPath(), WindowUtils.GetSafeFileName(ev.evName) + ".ev");
+            ev.writeEVFile(file);
+
+            EnvironmentalVariablesScenario read = new EnvironmentalVariablesScenario(new EVFile(file));
+            File.Delete(file);
+
+            Assert.Equal(file, read.evFile.FullFilePath);
+            Assert.Equal("Dry: late fall", read.evName);
+            foreach (FieldInfo f in fields)
+            {
+                if (f.Name != "evName" && f.FieldType == typeof(string)) Assert.Equal(f.Name + "1", f.GetValue(read));
+            }
+        }
+
+        [Fact]
+        public void CannedScenarioLoadsUnderItsReservedNameForFCCSOnly()
+        {
+            Stream s = typeof(EVRepClass).Assembly.GetManifestResourceStream("FFT.files.FCCS_Benchmark_Inputs.ev");
+            EnvironmentalVariablesScenario ev = new EnvironmentalVariablesScenario(s);
+            Assert.Equal("FCCS Benchmark Inputs", ev.evName);
+            Assert.Null(ev.evFile);
+            Assert.True(Double.Parse(ev.fm_1hr) > 0);
+            Assert.NotNull(ev.windspeed);
+            // No 1000-hr moisture or temperature, so EVForm keeps FCCS selected.
+            Assert.Null(ev.fm_1000hr);
+            Assert.Null(ev.temp_min);
+        }
+
+        [Fact]
+        public void ReportDataIsWrittenBesideTheResultsInMetricUnits()
+        {
+            string cwd = Directory.GetCurrentDirectory();
+            string dir = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
+            Directory.CreateDirectory(Path.Combine(dir, Constants.RESULTS_DIR));
+            BurnUnit bu = new BurnUnit();
+            bu.UnitName = "North ridge";
+            bu.UnitSize = "100";
+            EnvironmentalVariablesScenario ev = new EnvironmentalVariablesScenario("Windy");
+            ev.windspeed = "10";
+            ev.temp_min = "212";
+            ev.temp_max = "";
+            try
+            {
+                Directory.SetCurrentDirectory(dir);
+                new EVReportData(true, bu, ev).WriteEVReportData();
+            }
+            finally
+            {
+                Directory.SetCurrentDirectory(cwd);
+            }
+
+            string[] lines = File.ReadAllLines(Path.Combine(dir, Constants.RESULTS_DIR, Constants.EVREPORT_DATA));
+            Directory.Delete(dir, true);
+            string[] header = lines[0].Split(',');
+            string[] values = lines[1].Split(',');
+            Assert.Equal("North ridge", values[Array.IndexOf(header, "unit_name")]);
+            Assert.Equal(Conversions.AcreToHectare("100"), values[Array.IndexOf(header, "unit_size")]);
+            Assert.Equal("Windy", values[Array.IndexOf(header, "evName")]);
+            Assert.Equal(Conversions.MphToKph("10"), values[Array.IndexOf(header, "windspeed")]);
+            Assert.Equal(Conversions.FToC("212"), values[Array.IndexOf(header, "temp_min")]);
+            Assert.Equal("", values[Array.IndexOf(header, "temp_max")]);
+        }
+
+        [Fact]
+        public void PresetTablesHoldThePickersColumns()
+        {
+            DataTable fm = WindowUtils.ReadEmbeddedCSV("FFT.files.moistureScenarios.csv");
+            DataTable fm2 = WindowUtils.ReadEmbeddedCSV("FFT.files.moistureScenarios2.csv");
+            Assert.NotEmpty(fm.Rows);
+            Assert.NotEmpty(fm2.Rows);
+            foreach (string c in new string[] { "Herb", "Shrub", "Crown", "1-hr", "10-hr", "100-hr" })
+            {
+                Assert.True(fm.Columns.Contains(c), c);
+            }
+            foreach (string c in new string[] { "1000-hr", "Duff", "Litter", "DuffPctAvailable", "SoundCwdPctAvailable", "RottenCwdPctAvailable" })
+            {
+                Assert.True(fm2.Columns.Contains(c), c);
+            }
+        }
+
+        private static DataTable FepsTable(int rows, params int[] lowRows)
+        {
+            DataTable dt = new DataTable();
+            dt.Columns.Add("CO2");
+            for (int i = 0; i < rows; i++)
+            {
+                dt.Rows.Add(Array.IndexOf(lowRows, i) >= 0 ? "0" : "100");
+            }
+            return dt;
+        }
+
+        [Fact]
+        public void FepsOutputIsCutAtTheFirstLowRowFrom23On()
+        {
+            Func<DataTable, DataTable> trim = ResultsHelpers.TrimAtThreshold(ResultsHelpers.TrimFEPSOutput, Constants.FEPS_CO2_CUTOFF_PERCENTAGE);
+            Assert.Equal(30, trim(FepsTable(30, 5)).Rows.Count);
+            Assert.Equal(25, trim(FepsTable(30, 5, 25, 27)).Rows.Count);
+        }
+
+        [Fact]
+        public void EnabledEmptyRequiredFieldIsAnErrorAndADisabledOneIsNot()
+        {
+            EVRepClass rep = new EVRepClass();
+            rep.SourceFM1000hr = "";
+            Assert.NotNull(rep["SourceFM1000hr"]);
+            Assert.False(rep.IsValid);
+
+            rep.DisableValidation("SourceFM1000hr");
+            Assert.Null(rep["SourceFM1000hr"]);
+            Assert.True(rep.IsValid);
+        }
+
+        [Fact]
+        public void ChangedComparesWithTheValuesLastTracked()
+        {
+            EVRepClass rep = new EVRepClass();
+            rep.FMHerb = "60";
+            rep.UpdateTrackedValues();
+            Assert.False(rep.Changed());
+
+            rep.FMHerb = "70";
+            Assert.True(rep.Changed());
+            rep.UpdateTrackedValues();
+            rep.Harvested = true;
+            Assert.True(rep.Changed());
+        }
+    }
+}
