@@ -1,0 +1,136 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Xml.Linq;
+using FFT;
+using FFT.Editor;
+using Xunit;
+
+namespace FFT.Tests
+{
+    public class EditorTests
+    {
+        private const string OverstoryTSN = "/FCCS_file/fuelbed/canopy/trees/overstory/species/species_description/tsn";
+        private const string OverstoryCover = "/FCCS_file/fuelbed/canopy/trees/overstory/species/species_description/relative_cover";
+
+        private static string Shipped(string name)
+        {
+            return Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "FCCS", "fuelbeds", name);
+        }
+
+        private static string TempFile(string text)
+        {
+            string file = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName() + ".xml");
+            File.WriteAllText(file, text);
+            return file;
+        }
+
+        [Fact]
+        public void OverstoryEditIsSavedUnderANewNumberAndNameAndReadBack()
+        {
+            Fuelbed fb = new Fuelbed(Shipped("FB_0052_FCCS.xml"));
+            fb.ReadFile();
+            SciNameData names = new SciNameData();
+            Overstory tab = new Overstory(names.TSNToSciName, names.SciNameToTSN, new List<Fuelbed> { fb }, false);
+            OverstoryRep row = tab.Rows()[0];
+            Assert.Equal("180", row.Height);
+            Assert.Equal("70 = Pseudotsuga menziesii\n20 = Tsuga heterophylla\n10 = Thuja plicata", row.Species);
+
+            row.Height = "150";
+            row.Species = "80 = Pseudotsuga menziesii\n20 = Tsuga heterophylla";
+            tab.SaveValidChanges();
+            Assert.True(fb.Modified);
+
+            // What SaveChanged does for a reference fuelbed: a new number, then write and check.
+            fb.FuelbedId = EditorUtils.GetFbNumber(fb.FuelbedId, new HashSet<string> { "52u1" }).GetComposite();
+            fb.FuelbedFileName = TempFile("");
+            fb.WriteFile();
+            Assert.True(ValidateXML.Validate(fb.FuelbedFileName));
+
+            Fuelbed read = new Fuelbed(fb.FuelbedFileName);
+            read.ReadFile();
+            File.Delete(fb.FuelbedFileName);
+            Assert.Equal("52u2", read.FuelbedId);
+            Assert.Equal("150", read["/FCCS_file/fuelbed/canopy/trees/overstory/height"]);
+            Assert.Equal("feet", read.GetFatValue("/FCCS_file/fuelbed/canopy/trees/overstory/height").Attrs.Single().Value);
+            Assert.Equal(new List<string> { "183424", "183400" }, read.GetSpeciesItems(OverstoryTSN));
+            Assert.Equal(new List<string> { "80", "20" }, read.GetSpeciesItems(OverstoryCover));
+            // Values the tab did not touch come through unchanged.
+            Assert.Equal("137,134", read["/FCCS_file/cover_type"]);
+            Assert.Equal("40", read["/FCCS_file/fuelbed/canopy/trees/overstory/diameter_at_breast_height"]);
+        }
+
+        [Fact]
+        public void CopyNumberIsTheFirstUnusedSuffixOnTheBaseNumber()
+        {
+            Assert.Equal("148u1", EditorUtils.GetFbNumber("148", new HashSet<string>()).GetComposite());
+            // A copy of a copy counts on from the base, skipping numbers already taken.
+            Assert.Equal("148u3", EditorUtils.GetFbNumber("148u1", new HashSet<string> { "148u1", "148u2" }).GetComposite());
+        }
+
+        [Fact]
+        public void SpeciesTextRoundTripsThroughTheDialogsLineFormat()
+        {
+            SciNameData names = new SciNameData();
+            Fuelbed fb = new Fuelbed(Shipped("FB_0305_FCCS.xml"));
+            fb.ReadFile();
+            string text = EditorUtils.AddSpeciesData(fb, names.TSNToSciName, OverstoryCover, OverstoryTSN);
+            Assert.Equal("40 = Quercus alba\n35 = Quercus rubra\n25 = Liriodendron tulipifera", text);
+
+            Fuelbed copy = new Fuelbed("copy.xml");
+            // A "(...)" tail after the name, as a display name may carry, is cut before the lookup.
+            EditorUtils.RetrieveSpeciesData(copy, names.SciNameToTSN, text.Replace("Quercus rubra", "Quercus rubra (northern red oak)"), OverstoryCover, OverstoryTSN);
+            Assert.Equal(fb.GetSpeciesItems(OverstoryTSN), copy.GetSpeciesItems(OverstoryTSN));
+            Assert.Equal(fb.GetSpeciesItems(OverstoryCover), copy.GetSpeciesItems(OverstoryCover));
+
+            // A TSN missing from the table is shown as the TSN itself.
+            Dictionary<string, string> withoutWhiteOak = names.TSNToSciName.Where(x => x.Key != "19290").ToDictionary(x => x.Key, x => x.Value);
+            Assert.StartsWith("40 = 19290\n35 = Quercus rubra", EditorUtils.AddSpeciesData(fb, withoutWhiteOak, OverstoryCover, OverstoryTSN));
+        }
+
+        [Fact]
+        public void LayerSpeciesListsComeFromTheTableAndCoverTheShippedFuelbeds()
+        {
+            SciNameData names = new SciNameData();
+            List<string> canopy = names.GetSpeciesList(SciNameData.SPECIES_CATAGORY.eCANOPY).Select(x => x.SciName).ToList();
+            List<string> herb = names.GetSpeciesList(SciNameData.SPECIES_CATAGORY.eHERB).Select(x => x.SciName).ToList();
+            List<string> shrub = names.GetSpeciesList(SciNameData.SPECIES_CATAGORY.eSHRUB).Select(x => x.SciName).ToList();
+            List<string> woody = names.GetSpeciesList(SciNameData.SPECIES_CATAGORY.eWOODY).Select(x => x.SciName).ToList();
+            Assert.Equal(canopy.OrderBy(x => x, StringComparer.Ordinal), canopy);
+            Assert.Contains("Pseudotsuga menziesii", canopy);
+            Assert.DoesNotContain("Artemisia tridentata", canopy);
+            Assert.Contains("Artemisia tridentata", shrub);
+            Assert.Contains("Bromus tectorum", herb);
+            Assert.DoesNotContain("Bromus tectorum", woody);
+            Assert.Empty(canopy.Concat(shrub).Except(woody));
+            Assert.Equal("183424", names.GetSpeciesList(SciNameData.SPECIES_CATAGORY.eCANOPY).Single(x => x.SciName == "Pseudotsuga menziesii").TSN);
+
+            // Every species of the shipped fuelbeds has a name, and every pile species is a known tree.
+            foreach (string file in Directory.GetFiles(Shipped("")))
+            {
+                foreach (XElement tsn in XDocument.Load(file).Descendants("tsn"))
+                {
+                    Assert.True(names.TSNToSciName.ContainsKey(tsn.Value), tsn.Value);
+                }
+            }
+            foreach (SpeciesData pile in EditorUtils.ReadEmbeddedCSVPopulateDictionary("FFT.files.speciesWoodDensities.csv", 0).Values)
+            {
+                Assert.Contains(pile.scientificName, canopy);
+                Assert.Equal(names.SciNameToTSN[pile.scientificName], pile.TSN);
+            }
+        }
+
+        [Fact]
+        public void ValidationRefusesFilesThatAreNotFuelbeds()
+        {
+            string notXml = TempFile("fuelbed_number,52");
+            string otherRoot = TempFile("<BurnUnit><UnitName>x</UnitName></BurnUnit>");
+            Assert.False(ValidateXML.Validate(notXml));
+            Assert.False(ValidateXML.Validate(otherRoot));
+            Assert.False(ValidateXML.Validate(notXml + ".missing"));
+            File.Delete(notXml);
+            File.Delete(otherRoot);
+        }
+    }
+}
