@@ -139,7 +139,7 @@ namespace FFT
         public bool ValidUnit
         {
             get { return _validUnit; }
-            set { _validUnit = value; this.FireNotifyPropertyChanged(o => o.ValidUnit); }
+            set { _validUnit = value; this.FireNotifyPropertyChanged(o => o.ValidUnit); this.FireNotifyPropertyChanged(o => o.IsValidConsume); }
         }
 
         public bool FCCSClicked
