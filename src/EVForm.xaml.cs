@@ -940,7 +940,9 @@ namespace FFT
                 bool result = RunCalculator.RunFepsStandalone(sendFiles.Item1, sendFiles.Item2, sendFiles.Item3);
                 if (result)
                 {
-                    WindowUtils.RunProvidedHideExisting(this, WriteEVDataShowFEPSResults);
+                    // The files, not the scenario, drove this run, so the scenario's fire stop
+                    // (empty outside a FEPS scenario) is not handed on.
+                    WindowUtils.RunProvidedHideExisting(this, () => WriteEVDataShowResults(Results.ResultsType.eRESULTS_FEPS));
                 }
             }
         }
