@@ -144,5 +144,15 @@ namespace FFT.Tests
             rep.Harvested = true;
             Assert.True(rep.Changed());
         }
+
+        [Fact]
+        public void ASavedUnitRefreshesTheConsumeRunButtons()
+        {
+            EVRepClass rep = new EVRepClass();
+            string raised = "";
+            rep.PropertyChanged += (sender, e) => raised += e.PropertyName + ";";
+            rep.ValidUnit = true;
+            Assert.Contains("IsValidConsume;", raised);
+        }
     }
 }
