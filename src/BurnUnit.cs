@@ -68,7 +68,8 @@ namespace FFT
         public bool UseMetric { get; set; }
 
         /// <summary>
-        /// Writes the unit, and its fuelbeds in Ordering, to Filename.
+        /// Writes the unit, and its fuelbeds in Ordering, to Filename. The written unit holds no
+        /// unsaved changes.
         /// </summary>
         public void WriteBurnUnitFile()
         {
@@ -94,6 +95,7 @@ namespace FFT
             }
             root.Add(fuelbeds);
             new XDocument(root).Save(Filename);
+            Changed = false;
         }
 
         /// <summary>

@@ -21,7 +21,9 @@ namespace FFT.Tests
             bu.Notes = "line one\nline two";
             bu.Fuelbeds.Add(@"FCCS\fuelbeds\FB_0052.xml", new FuelbedProperties("52", Constants.CONSUME_NATURAL_S, "60"));
             bu.Fuelbeds.Add(@"UserFiles\FB_0007u1.xml", new FuelbedProperties("7u1", Constants.CONSUME_ACTIVITY, "40"));
+            bu.Changed = true;
             bu.WriteBurnUnitFile();
+            Assert.False(bu.Changed);
 
             BurnUnit read = BurnUnit.ReadBurnUnitFile(file);
             File.Delete(file);
