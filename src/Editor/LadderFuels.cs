@@ -74,10 +74,9 @@ namespace FFT.Editor
                         var indices = changes.changedIndices;
                         if (indices[1]) { fb[_xpathVertCon] = cItems.NumFromDesc(lfr.VertConSelected); }
                         if (indices[2]) { fb[_xpathType] = cItems2.NumFromDesc(lfr.TypeSelected); }
-                        // Heights are shown in centimetres when metric and are written back in
-                        // inches.
-                        if (indices[3]) { fb[_xpathHeightMin] = Conversions.CmToInches(_isMetric, lfr.HeightMin); }
-                        if (indices[4]) { fb[_xpathHeightMax] = Conversions.CmToInches(_isMetric, lfr.HeightMax); }
+                        // Heights are shown in metres when metric and are written back in feet.
+                        if (indices[3]) { fb[_xpathHeightMin] = Conversions.MeterToFeet(_isMetric, lfr.HeightMin); }
+                        if (indices[4]) { fb[_xpathHeightMax] = Conversions.MeterToFeet(_isMetric, lfr.HeightMax); }
                     }
                 }
             }
