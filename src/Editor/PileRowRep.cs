@@ -251,18 +251,17 @@ namespace FFT.Editor
         /// <returns>The comma-delimited row.</returns>
         public string ReturnCommaDelimitedRow ()
         {
-            // The field order must mirror the columns the constructor reads, starting at the
-            // count.
+            // The field order must mirror the columns the constructor reads.
             string [] myPile = new string [] {
-                _pileGroupID, _useMetric ? Conversions.NumberPerHectareToNumberPerAcre(_numPiles) : _numPiles,
+                _pileGroupID, _pileGroupName, _useMetric ? Conversions.NumberPerHectareToNumberPerAcre(_numPiles) : _numPiles,
                 _pileType, _pileShape,
                 Conversions.MeterToFeet(_useMetric, _W1), Conversions.MeterToFeet(_useMetric, _L1), Conversions.MeterToFeet(_useMetric, _H1),
                 Conversions.MeterToFeet(_useMetric, _W2), Conversions.MeterToFeet(_useMetric, _L2), Conversions.MeterToFeet(_useMetric, _H2),                
                 _soilPercent, _packingRatio, _handPileSpecies,
                 _species1_TSN, _species1_Percent, _species2_TSN, _species2_Percent,
                 _pileQuality};
-            // The row is written with an empty leading field and a fixed trailing field of 90.
-            return string.Format(",{0},90", string.Join(",", myPile, 0, myPile.Length));
+            // The fixed trailing field of 90 is the header's percentConsumed column.
+            return string.Format("{0},90", string.Join(",", myPile, 0, myPile.Length));
         }
 
         #region properties
