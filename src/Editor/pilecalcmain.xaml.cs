@@ -152,6 +152,8 @@ namespace FFT.Editor
 
         private void formReset()
         {
+            txtPileGroupID.Clear();
+            txtPileGroupName.Clear();
             txtNumberOfPiles.Clear();
             txtH1.Clear();
             txtL1.Clear();
@@ -182,6 +184,8 @@ namespace FFT.Editor
         private void insertRowFromForm()
         {
             PileRowRep row = new PileRowRep(this);
+            row.pileGroupID = txtPileGroupID.Text;
+            row.pileGroupName = txtPileGroupName.Text;
             row.numPiles = txtNumberOfPiles.Text;
             row.pileType = selectedPileTypeID;
             row.pileShape = selectedShapeID;
@@ -242,6 +246,8 @@ namespace FFT.Editor
                 // The row leaves the list while it is being edited. Add pile group appends it
                 // again at the end, so an edited row moves to the bottom of the grid.
                 _pileInputs.RemoveAt(rowToUse);
+                txtPileGroupID.Text = row.pileGroupID;
+                txtPileGroupName.Text = row.pileGroupName;
                 txtNumberOfPiles.Text = row.numPiles;
                 string tmp = row.pileShape;
                 // pileShape holds the Shapes value as text ("0" to "6"), the same IDs the shape
