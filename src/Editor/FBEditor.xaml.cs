@@ -543,57 +543,56 @@ namespace FFT.Editor
                 // the tab being left.
                 CheckTabValidity(sender, e);
 
-                // These checks are not exclusive, and a nested tab item keeps IsSelected while its
-                // parent tab is not shown. When several match, the last one decides _tabState, so
-                // their order matters.
-                if (tiGeneral_Description.IsSelected)
+                // A nested tab item keeps IsSelected while its parent tab is not shown, so each
+                // sub-tab check also asks for its top-level tab item.
+                if (tiGeneral.IsSelected && tiGeneral_Description.IsSelected)
                 {
                     _tabManager.InitTab(TabIds.Description, _fbs, false);
                     _tabState.Set(gridDescription, TabIds.Description, SciNameData.SPECIES_CATAGORY.eNONE);
                 }
-                if (tiGeneral_SearchVariables.IsSelected)
+                if (tiGeneral.IsSelected && tiGeneral_SearchVariables.IsSelected)
                 {
                     _tabManager.InitTab(TabIds.SearchVariables, _fbs, false);
                     _tabState.Set(gridSearch, TabIds.SearchVariables, SciNameData.SPECIES_CATAGORY.eNONE);
                 }
-                // A top-level tab item and its first sub-tab select the same layer. A later
-                // sub-tab check overrides it when that sub-tab is the selected one.
-                if (tiCanopy.IsSelected || tiCanopy_Overstory.IsSelected)
+                // A top-level tab item selects the layer of its first sub-tab. A later sub-tab
+                // check overrides it when that sub-tab is the selected one.
+                if (tiCanopy.IsSelected)
                 {
                     _tabManager.InitTab(TabIds.Overstory, _fbs, false);
                     _tabState.Set(gridOverstory, TabIds.Overstory, SciNameData.SPECIES_CATAGORY.eCANOPY);
                 }
-                if (tiCanopy_Midstory.IsSelected)
+                if (tiCanopy.IsSelected && tiCanopy_Midstory.IsSelected)
                 {
                     _tabManager.InitTab(TabIds.Midstory, _fbs, false);
                     _tabState.Set(gridMidstory, TabIds.Midstory, SciNameData.SPECIES_CATAGORY.eCANOPY);
                 }
-                if (tiCanopy_Understory.IsSelected)
+                if (tiCanopy.IsSelected && tiCanopy_Understory.IsSelected)
                 {
                     _tabManager.InitTab(TabIds.Understory, _fbs, false);
                     _tabState.Set(gridUnderstory, TabIds.Understory, SciNameData.SPECIES_CATAGORY.eCANOPY);
                 }
-                if (tiCanopy_Snag.IsSelected)
+                if (tiCanopy.IsSelected && tiCanopy_Snag.IsSelected)
                 {
                     _tabManager.InitTab(TabIds.Snag, _fbs, false); ;
                     _tabState.Set(gridSnag, TabIds.Snag, SciNameData.SPECIES_CATAGORY.eCANOPY);
                 }
-                if (tiCanopy_SnagClass1.IsSelected)
+                if (tiCanopy.IsSelected && tiCanopy_SnagClass1.IsSelected)
                 {
                     _tabManager.InitTab(TabIds.SnagClass1, _fbs, false);
                     _tabState.Set(gridSnagClass1, TabIds.SnagClass1, SciNameData.SPECIES_CATAGORY.eCANOPY);
                 }
-                if (tiCanopy_SnagClass2.IsSelected)
+                if (tiCanopy.IsSelected && tiCanopy_SnagClass2.IsSelected)
                 {
                     _tabManager.InitTab(TabIds.SnagClass2, _fbs, false);
                     _tabState.Set(gridSnagClass2, TabIds.SnagClass2, SciNameData.SPECIES_CATAGORY.eCANOPY);
                 }
-                if (tiCanopy_SnagClass3.IsSelected)
+                if (tiCanopy.IsSelected && tiCanopy_SnagClass3.IsSelected)
                 {
                     _tabManager.InitTab(TabIds.SnagClass3, _fbs, false);
                     _tabState.Set(gridSnagClass3, TabIds.SnagClass3, SciNameData.SPECIES_CATAGORY.eCANOPY);
                 }
-                if (tiCanopy_LadderFuels.IsSelected)
+                if (tiCanopy.IsSelected && tiCanopy_LadderFuels.IsSelected)
                 {
                     _tabManager.InitTab(TabIds.LadderFuels, _fbs, false);
                     _tabState.Set(gridLadderFuels, TabIds.LadderFuels, SciNameData.SPECIES_CATAGORY.eCANOPY);
@@ -603,7 +602,7 @@ namespace FFT.Editor
                     _tabManager.InitTab(TabIds.ShrubPrimary, _fbs, false);
                     _tabState.Set(gridShrubPrimary, TabIds.ShrubPrimary, SciNameData.SPECIES_CATAGORY.eSHRUB);
                 }
-                if (tiShrub_Secondary.IsSelected)
+                if (tiShrub.IsSelected && tiShrub_Secondary.IsSelected)
                 {
                     _tabManager.InitTab(TabIds.ShrubSecondary, _fbs, false);
                     _tabState.Set(gridShrubSecondary, TabIds.ShrubSecondary, SciNameData.SPECIES_CATAGORY.eSHRUB);
@@ -613,7 +612,7 @@ namespace FFT.Editor
                     _tabManager.InitTab(TabIds.HerbPrimary, _fbs, false);
                     _tabState.Set(gridHerbPrimary, TabIds.HerbPrimary, SciNameData.SPECIES_CATAGORY.eHERB);
                 }
-                if (tiHerb_Secondary.IsSelected)
+                if (tiHerb.IsSelected && tiHerb_Secondary.IsSelected)
                 {
                     _tabManager.InitTab(TabIds.HerbSecondary, _fbs, false);
                     _tabState.Set(gridHerbSecondary, TabIds.HerbSecondary, SciNameData.SPECIES_CATAGORY.eHERB);
@@ -623,27 +622,27 @@ namespace FFT.Editor
                     _tabManager.InitTab(TabIds.WoodSound, _fbs, false);
                     _tabState.Set(gridWoodSound, TabIds.WoodSound, SciNameData.SPECIES_CATAGORY.eWOODY);
                 }
-                if (tiWood_Rotten.IsSelected)
+                if (tiWood.IsSelected && tiWood_Rotten.IsSelected)
                 {
                     _tabManager.InitTab(TabIds.WoodRotten, _fbs, false);
                     _tabState.Set(gridWoodRotten, TabIds.WoodRotten, SciNameData.SPECIES_CATAGORY.eWOODY);
                 }
-                if (tiStump_Sound.IsSelected)
+                if (tiWood.IsSelected && tiStump_Sound.IsSelected)
                 {
                     _tabManager.InitTab(TabIds.StumpSound, _fbs, false);
                     _tabState.Set(gridStumpSound, TabIds.StumpSound, SciNameData.SPECIES_CATAGORY.eWOODY);
                 }
-                if (tiStump_Rotten.IsSelected)
+                if (tiWood.IsSelected && tiStump_Rotten.IsSelected)
                 {
                     _tabManager.InitTab(TabIds.StumpRotten, _fbs, false);
                     _tabState.Set(gridStumpRotten, TabIds.StumpRotten, SciNameData.SPECIES_CATAGORY.eWOODY);
                 }
-                if (tiStump_LighteredPitchy.IsSelected)
+                if (tiWood.IsSelected && tiStump_LighteredPitchy.IsSelected)
                 {
                     _tabManager.InitTab(TabIds.StumpLighteredPitchy, _fbs, false);
                     _tabState.Set(gridStumpLighteredPitchy, TabIds.StumpLighteredPitchy, SciNameData.SPECIES_CATAGORY.eWOODY);
                 }
-                if (tiPiles.IsSelected)
+                if (tiWood.IsSelected && tiPiles.IsSelected)
                 {
                     _tabManager.InitTab(TabIds.Piles, _fbs, false);
                     _tabState.Set(gridPiles, TabIds.Piles, SciNameData.SPECIES_CATAGORY.eNONE);
@@ -653,12 +652,12 @@ namespace FFT.Editor
                     _tabManager.InitTab(TabIds.Litter, _fbs, false);
                     _tabState.Set(gridLitter, TabIds.Litter, SciNameData.SPECIES_CATAGORY.eNONE);
                 }
-                if (tiLLM_Lichen.IsSelected)
+                if (tiLLM.IsSelected && tiLLM_Lichen.IsSelected)
                 {
                     _tabManager.InitTab(TabIds.Lichen, _fbs, false);
                     _tabState.Set(gridLichen, TabIds.Lichen, SciNameData.SPECIES_CATAGORY.eNONE);
                 }
-                if (tiLLM_Moss.IsSelected)
+                if (tiLLM.IsSelected && tiLLM_Moss.IsSelected)
                 {
                     _tabManager.InitTab(TabIds.Moss, _fbs, false);
                     _tabState.Set(gridMoss, TabIds.Moss, SciNameData.SPECIES_CATAGORY.eNONE);
@@ -668,17 +667,17 @@ namespace FFT.Editor
                     _tabManager.InitTab(TabIds.UpperDuff, _fbs, false);
                     _tabState.Set(gridUpperDuff, TabIds.UpperDuff, SciNameData.SPECIES_CATAGORY.eNONE);
                 }
-                if (tiGroundFuel_LowerDuff.IsSelected)
+                if (tiGroundFuel.IsSelected && tiGroundFuel_LowerDuff.IsSelected)
                 {
                     _tabManager.InitTab(TabIds.LowerDuff, _fbs, false);
                     _tabState.Set(gridLowerDuff, TabIds.LowerDuff, SciNameData.SPECIES_CATAGORY.eNONE);
                 }
-                if (tiGroundFuel_BasalAccumulation.IsSelected)
+                if (tiGroundFuel.IsSelected && tiGroundFuel_BasalAccumulation.IsSelected)
                 {
                     _tabManager.InitTab(TabIds.BasalAccumulation, _fbs, false);
                     _tabState.Set(gridBasalAccumulations, TabIds.BasalAccumulation, SciNameData.SPECIES_CATAGORY.eNONE);
                 }
-                if (tiGroundFuel_SquirrelMiddens.IsSelected)
+                if (tiGroundFuel.IsSelected && tiGroundFuel_SquirrelMiddens.IsSelected)
                 {
                     _tabManager.InitTab(TabIds.SquirrelMiddens, _fbs, false);
                     _tabState.Set(gridSquirrelMiddens, TabIds.SquirrelMiddens, SciNameData.SPECIES_CATAGORY.eNONE);
