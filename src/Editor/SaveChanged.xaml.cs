@@ -138,7 +138,7 @@ namespace FFT.Editor {
                     fb.WriteFile();
                     bool isValid = ValidateXML.Validate(fbFilename);
                     if (!isValid) {
-                        string errorTxt = String.Format("Fuelbed validation error for \"{0}\"\n", saveItem);
+                        string errorTxt = String.Format("Fuelbed validation error for \"{0}\"\n", fbFilename);
                         var msgBox = new MsgBox("Error:", errorTxt);
                         msgBox.ShowDialog();
                     }
