@@ -62,6 +62,16 @@ namespace FFT.Tests
         }
 
         [Fact]
+        public void MetricStemDensityIsCheckedAgainstTheAcreLimitInHectares()
+        {
+            // 20000 stems/ha is about 8100 stems/acre, well under the 50000/acre limit.
+            OverstoryRep row = new OverstoryRep(new[] { "52", "85", "60", "54.86", "21.34", "20000", "101.6", "100 = Pseudotsuga menziesii" }, true);
+            Assert.Null(row["StemDensity"]);
+            row.StemDensity = "130000";
+            Assert.NotNull(row["StemDensity"]);
+        }
+
+        [Fact]
         public void CopyNumberIsTheFirstUnusedSuffixOnTheBaseNumber()
         {
             Assert.Equal("148u1", EditorUtils.GetFbNumber("148", new HashSet<string>()).GetComposite());

@@ -31,7 +31,7 @@ namespace FFT.Editor
             _tracker.Add("HtToLiveCrown", new PropertyProxy(true, HtToLiveCrown, Validators.GetRangeChecker(0,Conversions.FeetToMeter(isMetric,300))));
 
             StemDensity = inputData[(int)REC_DATA.ePROPERTY_3]; // there has been no discussion that the upper limit would change in the future.
-            _tracker.Add("StemDensity", new PropertyProxy(true, StemDensity, Validators.GetRangeChecker(0,Conversions.FeetToMeter(isMetric,50000))));
+            _tracker.Add("StemDensity", new PropertyProxy(true, StemDensity, Validators.GetRangeChecker(0,Conversions.NumberPerAcreToNumberPerHectare(isMetric, 50000))));
 
             DBH = inputData[(int)REC_DATA.ePROPERTY_4];
             _tracker.Add("DBH", new PropertyProxy(true, DBH, Validators.GetRangeChecker(0,Conversions.InchesToCm(isMetric,500))));

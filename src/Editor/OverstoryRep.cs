@@ -34,7 +34,7 @@ namespace FFT.Editor
             _tracker.Add("HtToLiveCrown", new PropertyProxy(true, HtToLiveCrown, ComposedValidator.GetRangeChecker(Validators.GetRangeChecker(0, Conversions.FeetToMeter(isMetric, 300)), CheckHVsHLC)));
 
             StemDensity = inputData[(int)REC_DATA.eSTEM_DENSITY];
-            _tracker.Add("StemDensity", new PropertyProxy(true, StemDensity, Validators.GetRangeChecker(0,Conversions.FeetToMeter(isMetric,50000)) ) ); // there has been no discussion that the upper limit would change in the future.
+            _tracker.Add("StemDensity", new PropertyProxy(true, StemDensity, Validators.GetRangeChecker(0,Conversions.NumberPerAcreToNumberPerHectare(isMetric, 50000)) ) ); // there has been no discussion that the upper limit would change in the future.
 
             DBH = inputData[(int)REC_DATA.eDBH];
             // The bound is 0 to 500 in; in metric it becomes about 1270 cm.

@@ -20,7 +20,7 @@ namespace FFT.Editor
             _tracker.Add("Height", new PropertyProxy(true, Height, Validators.GetRangeChecker(0, Conversions.FeetToMeter(isMetric, 400))));
 
             StemDensity = inputData[2];
-            _tracker.Add("StemDensity", new PropertyProxy(true, StemDensity, Validators.GetRangeChecker(0, Conversions.FeetToMeter(isMetric, 50000))));
+            _tracker.Add("StemDensity", new PropertyProxy(true, StemDensity, Validators.GetRangeChecker(0, Conversions.NumberPerAcreToNumberPerHectare(isMetric, 50000))));
 
             DBH = inputData[3];
             // The DBH limit is 500 in, 1270 cm in metric display.

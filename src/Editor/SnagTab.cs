@@ -30,7 +30,7 @@ namespace FFT.Editor
             _tracker.Add("HtToCrownBase", new PropertyProxy(true, HtToCrownBase, Validators.GetRangeChecker(0, Conversions.FeetToMeter(isMetric, 300))));
 
             StemDensity = inputData[4];
-            _tracker.Add("StemDensity", new PropertyProxy(true, StemDensity, Validators.GetRangeChecker(0, Conversions.FeetToMeter(isMetric, 50000))));
+            _tracker.Add("StemDensity", new PropertyProxy(true, StemDensity, Validators.GetRangeChecker(0, Conversions.NumberPerAcreToNumberPerHectare(isMetric, 50000))));
      
             DBH = inputData[5];
             // 500 in is 1270 cm when metric is shown.

@@ -29,7 +29,7 @@ namespace FFT.Editor
                 Validators.GetRangeChecker(0, Conversions.FeetToMeter(isMetric, 5))));
             StemDensity = inputData[2];
             _tracker.Add("StemDensity", new PropertyProxy(true, StemDensity,
-                Validators.GetRangeChecker(0, Conversions.FeetToMeter(isMetric, 50000))));
+                Validators.GetRangeChecker(0, Conversions.NumberPerAcreToNumberPerHectare(isMetric, 50000))));
             // Diameter is capped at 500 inches, 1270 cm when the grid is metric.
             Diameter = inputData[3];
             _tracker.Add("Diameter", new PropertyProxy(true, Diameter,
