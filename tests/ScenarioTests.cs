@@ -2,6 +2,7 @@ using System;
 using System.Data;
 using System.IO;
 using System.Reflection;
+using Com.StellmanGreene.CSVReader;
 using FFT;
 using Xunit;
 
@@ -46,39 +47,58 @@ namespace FFT.Tests
             Assert.Null(ev.temp_min);
         }
 
-        [Fact]
-        public void ReportDataIsWrittenBesideTheResultsInMetricUnits()
+        /// <summary>
+        /// Writes the report in a fresh working directory and reads it back through the project's
+        /// CSV reader.
+        /// </summary>
+        private static DataRow WriteReport(bool useMetric, BurnUnit bu, EnvironmentalVariablesScenario ev)
         {
             string cwd = Directory.GetCurrentDirectory();
             string dir = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
             Directory.CreateDirectory(Path.Combine(dir, Constants.RESULTS_DIR));
-            BurnUnit bu = new BurnUnit();
-            bu.UnitName = "North ridge";
-            bu.UnitSize = "100";
-            EnvironmentalVariablesScenario ev = new EnvironmentalVariablesScenario("Windy");
-            ev.windspeed = "10";
-            ev.temp_min = "212";
-            ev.temp_max = "";
             try
             {
                 Directory.SetCurrentDirectory(dir);
-                new EVReportData(true, bu, ev).WriteEVReportData();
+                new EVReportData(useMetric, bu, ev).WriteEVReportData();
             }
             finally
             {
                 Directory.SetCurrentDirectory(cwd);
             }
-
-            string[] lines = File.ReadAllLines(Path.Combine(dir, Constants.RESULTS_DIR, Constants.EVREPORT_DATA));
+            DataTable dt = CSVReader.ReadCSVFile(Path.Combine(dir, Constants.RESULTS_DIR, Constants.EVREPORT_DATA), true);
             Directory.Delete(dir, true);
-            string[] header = lines[0].Split(',');
-            string[] values = lines[1].Split(',');
-            Assert.Equal("North ridge", values[Array.IndexOf(header, "unit_name")]);
-            Assert.Equal(Conversions.AcreToHectare("100"), values[Array.IndexOf(header, "unit_size")]);
-            Assert.Equal("Windy", values[Array.IndexOf(header, "evName")]);
-            Assert.Equal(Conversions.MphToKph("10"), values[Array.IndexOf(header, "windspeed")]);
-            Assert.Equal(Conversions.FToC("212"), values[Array.IndexOf(header, "temp_min")]);
-            Assert.Equal("", values[Array.IndexOf(header, "temp_max")]);
+            Assert.Single(dt.Rows);
+            return dt.Rows[0];
+        }
+
+        [Fact]
+        public void ReportDataIsWrittenBesideTheResultsInMetricUnits()
+        {
+            BurnUnit bu = new BurnUnit();
+            bu.UnitName = "North ridge";
+            bu.UnitSize = "100";
+            EnvironmentalVariablesScenario ev = new EnvironmentalVariablesScenario("Dry, \"late\" fall");
+            ev.windspeed = "10";
+            ev.temp_min = "212";
+            ev.temp_max = "";
+            DataRow row = WriteReport(true, bu, ev);
+            Assert.Equal("North ridge", row["unit_name"]);
+            Assert.Equal(Conversions.AcreToHectare("100"), row["unit_size"]);
+            Assert.Equal("Dry, \"late\" fall", row["evName"]);
+            Assert.Equal(Conversions.MphToKph("10"), row["windspeed"]);
+            Assert.Equal(Conversions.FToC("212"), row["temp_min"]);
+            Assert.Equal("", row["temp_max"]);
+        }
+
+        [Fact]
+        public void ReportWithNoScenarioHoldsTheUnit()
+        {
+            BurnUnit bu = new BurnUnit();
+            bu.UnitName = "North, ridge";
+            bu.UnitSize = "100";
+            DataRow row = WriteReport(false, bu, null);
+            Assert.Equal("North, ridge", row["unit_name"]);
+            Assert.Equal("100", row["unit_size"]);
         }
 
         [Fact]
