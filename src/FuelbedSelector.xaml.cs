@@ -331,6 +331,7 @@ namespace FFT
                     fuelbeds.Remove(f.FileName); // should not modify enumerable, hence a copy
                 }
                 _currentBurnUnit.Fuelbeds = fuelbeds;
+                _currentBurnUnit.Changed = true;
                 // Sort may return a new instance; lbSelectedFuelbeds_CollectionChanged rebinds the
                 // list to it.
                 _selectedFuelbeds = FBSort.Sort(_selectedFuelbeds);
@@ -397,6 +398,8 @@ namespace FFT
             {
                 ClearChosenFuelbeds();
                 _currentBurnUnit = new BurnUnit();
+                // A save above selects the saved unit; the new unit is shown with none selected.
+                lbBurnUnits.SelectedIndex = -1;
                 updateLabels();
             }
         }
@@ -481,23 +484,34 @@ namespace FFT
             }
 
             MessageBoxResult result = MessageBoxResult.No;
+            // The newly clicked unit (null for none), which a save below deselects.
+            object clicked = lbBurnUnits.SelectedItem;
             if (lbSelectedFuelbeds.Items.Count > 0)
             {
                 result = MessageBox.Show(String.Format("Do you want to save changes to \"{0}\"?", _currentBurnUnit.UnitName), 
                                             "Save unit?", MessageBoxButton.YesNoCancel);
                 if (MessageBoxResult.Yes == result)
                     loadSaveBurnUnitForm();
+            }
 
-                // Rereads the previous unit from its file so its unsaved in-memory edits are
-                // dropped. The reloaded copy is appended, so it moves to the end of the list.
+            // A unit left unsaved is reread from its file so its unsaved in-memory edits are
+            // dropped. The reloaded copy is appended, so it moves to the end of the list.
+            if (_currentBurnUnit.Changed)
+            {
                 string filename = _currentBurnUnit.Filename;
                 _burnUnits.Remove(_currentBurnUnit);
-                _burnUnits.Add(BurnUnit.ReadBurnUnitFile(filename));
-                // lbBurnUnits.SelectedItem is already the newly clicked unit, so this loads the
-                // new selection, not the one just reloaded.
-                AddContentsOfCurrentlySelectedBurnUnit();
-                updateLabels();
+                _currentBurnUnit = BurnUnit.ReadBurnUnitFile(filename);
+                _burnUnits.Add(_currentBurnUnit);
             }
+            // A save selects the saved unit; selecting the clicked one again loads it through
+            // this handler. Otherwise the clicked unit is still selected and loads here.
+            if (clicked != lbBurnUnits.SelectedItem)
+            {
+                lbBurnUnits.SelectedItem = clicked;
+                return;
+            }
+            AddContentsOfCurrentlySelectedBurnUnit();
+            updateLabels();
         }
 
         private List<string> GetExistingBurnUnitFilenames()
@@ -531,7 +545,9 @@ namespace FFT
                         // reloads the unit's fuelbeds.
                         lbBurnUnits.SelectedIndex = _burnUnits.IndexOf(_burnUnits.FirstOrDefault(x => x.Filename == filename));
                         updateLabels();
-                        if (null != originalFilename && originalFilename != filename)
+                        // Windows file names ignore case, so a rename by case alone names the
+                        // file just written.
+                        if (null != originalFilename && !String.Equals(originalFilename, filename, StringComparison.OrdinalIgnoreCase))
                         {
                             if (File.Exists(filename))
                             {
@@ -671,8 +687,8 @@ namespace FFT
                 newFilterableFuelbedCollection = ApplyFilter(newFilterableFuelbedCollection, cboCoverType, "CoverType");
                 newFilterableFuelbedCollection = ApplyFilter(newFilterableFuelbedCollection, cboStructuralClass, "StructuralClass");
                 _filteredFuelbeds = ApplyFilter(newFilterableFuelbedCollection, cboChangeAgent, "ChangeAgent");
-                UpdateFuelbedCount(_filteredFuelbeds.Count);
             }
+            UpdateFuelbedCount(_filteredFuelbeds.Count);
             lbMatchingFuelbeds.ItemsSource = _filteredFuelbeds;
         }
         #endregion
@@ -717,7 +733,8 @@ namespace FFT
 
                 if (dlg.DialogResult.Value)
                 {
-                    baseModel.FuelbedFileName = dlg.Filename;
+                    // The dialog's name is relative to the program's root; fuelbeds are keyed by full path.
+                    baseModel.FuelbedFileName = Path.Combine(((App)Application.Current).FFTRootDirectory, dlg.Filename);
                     baseModel.FuelbedDescriptiveName = dlg.Description;
                     baseModel.WriteFile();
                     newFiles.Add(ActOnFilterable.CreateFilterableFromFilename(baseModel.FuelbedFileName));
@@ -1276,7 +1293,8 @@ namespace FFT
                     {
 
                         // Removes by the list's selected index, so the current unit must be the
-                        // selected one.
+                        // selected one. Its changes go with it, so leaving it asks nothing.
+                        _currentBurnUnit.Changed = false;
                         _burnUnits.RemoveAt(lbBurnUnits.SelectedIndex);
                         ClearChosenFuelbeds();
                         File.Delete(filename);
