@@ -59,6 +59,8 @@ namespace FFT
 
         public string PermitNo { get; set; }
 
+        public string Project { get; set; }
+
         public string BurnType { get; set; }
 
         public string Notes { get; set; }
@@ -77,6 +79,7 @@ namespace FFT
                 new XElement("UnitName", UnitName),
                 new XElement("BurnDate", BurnDate),
                 new XElement("PermitNo", PermitNo),
+                new XElement("Project", Project),
                 new XElement("BurnType", BurnType),
                 new XElement("Notes", Notes));
             if (null != UnitSize)
@@ -114,6 +117,7 @@ namespace FFT
                 bu.UnitSize = (string)root.Element("UnitSize");
                 bu.BurnDate = (string)root.Element("BurnDate");
                 bu.PermitNo = (string)root.Element("PermitNo");
+                bu.Project = (string)root.Element("Project");
                 bu.BurnType = (string)root.Element("BurnType");
                 bu.Notes = (string)root.Element("Notes");
                 foreach (XElement fb in root.Element("Fuelbeds").Elements("Fuelbed"))

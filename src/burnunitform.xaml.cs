@@ -59,9 +59,10 @@ namespace FFT
 
             // set the burn date and permit no separately because they are not validation-bound
             txtBurnDate.Text = _bu.BurnDate;
-            // Burn date, permit and notes are copied in here and read back from the text boxes on
-            // save. They go through no validation.
+            // Burn date, permit, project and notes are copied in here and read back from the text
+            // boxes on save. They go through no validation.
             txtPermitNo.Text = _bu.PermitNo;
+            txtProject.Text = _bu.Project;
 
             // set up the default Consumption Equation Override
             cboConsumptionEquationOverride.ItemsSource = BurnUnitConstants.TreatmentTypes;
@@ -189,6 +190,7 @@ namespace FFT
                 _bu.UnitSize = size;
                 _bu.BurnDate = txtBurnDate.Text;
                 _bu.PermitNo = txtPermitNo.Text;
+                _bu.Project = txtProject.Text;
                 _bu.BurnType = (string)cboBurnType.SelectedValue;
                 _bu.Notes = txtNotes.Text;
 

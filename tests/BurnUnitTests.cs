@@ -17,6 +17,7 @@ namespace FFT.Tests
             bu.UnitSize = "120.5";
             bu.BurnDate = "2026-10-01";
             bu.PermitNo = "P-17";
+            bu.Project = "Ridge thinning";
             bu.BurnType = BurnUnitConstants.BurnTypes[0];
             bu.Notes = "line one\nline two";
             bu.Fuelbeds.Add(@"FCCS\fuelbeds\FB_0052.xml", new FuelbedProperties("52", Constants.CONSUME_NATURAL_S, "60"));
@@ -33,6 +34,7 @@ namespace FFT.Tests
             Assert.Equal("120.5", read.UnitSize);
             Assert.Equal("2026-10-01", read.BurnDate);
             Assert.Equal("P-17", read.PermitNo);
+            Assert.Equal("Ridge thinning", read.Project);
             Assert.Equal("Prescribed", read.BurnType);
             Assert.Equal("line one\nline two", read.Notes);
             Assert.False(read.Changed);
