@@ -62,6 +62,33 @@ namespace FFT.Tests
         }
 
         [Fact]
+        public void EditsOfFuelbedsWhoseNamesShareAPrefixLandInTheirOwnFiles()
+        {
+            string dir = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Path.GetRandomFileName())).FullName;
+            List<Fuelbed> fbs = new List<Fuelbed>();
+            foreach (string name in new[] { "burn2.xml", "burn.xml" })
+            {
+                File.Copy(Shipped("FB_0052_FCCS.xml"), Path.Combine(dir, name));
+                fbs.Add(new Fuelbed(Path.Combine(dir, name)));
+                fbs.Last().ReadFile();
+            }
+            SciNameData names = new SciNameData();
+            Overstory tab = new Overstory(names.TSNToSciName, names.SciNameToTSN, fbs, false);
+            tab.Rows()[0].Height = "150";
+            tab.Rows()[1].Height = "120";
+            tab.SaveValidChanges();
+            fbs.ForEach(fb => fb.WriteFile());
+
+            Fuelbed burn2 = new Fuelbed(Path.Combine(dir, "burn2.xml"));
+            Fuelbed burn = new Fuelbed(Path.Combine(dir, "burn.xml"));
+            burn2.ReadFile();
+            burn.ReadFile();
+            Directory.Delete(dir, true);
+            Assert.Equal("150", burn2["/FCCS_file/fuelbed/canopy/trees/overstory/height"]);
+            Assert.Equal("120", burn["/FCCS_file/fuelbed/canopy/trees/overstory/height"]);
+        }
+
+        [Fact]
         public void MetricStemDensityIsCheckedAgainstTheAcreLimitInHectares()
         {
             // 20000 stems/ha is about 8100 stems/acre, well under the 50000/acre limit.

@@ -167,9 +167,8 @@ namespace FFT.Editor
                 if (rep.IsChanged && !rep.Readonly)
                 {
                     Changes changes = rep.GetValidChanges();
-                    // Changes go to the first fuelbed whose file name contains the row's name. If
-                    // none does, the row's changes are dropped.
-                    match = _fbs.Find(name => name.FuelbedFileName.Contains(changes.fuelbedName));
+                    // If no fuelbed matches, the row's changes are dropped.
+                    match = EditorUtils.FindFuelbed(_fbs, changes.fuelbedName);
                     if (match != null)
                     {
                         // Matches with index values from GetValidChanges and constructor order

@@ -73,6 +73,15 @@ namespace FFT.Editor
         }
 
         /// <summary>
+        /// The fuelbed whose file name, without folder and extension, equals a row's fuelbedName,
+        /// so "burn" finds burn.xml and not burn2.xml. Null when none does.
+        /// </summary>
+        public static Fuelbed FindFuelbed(List<Fuelbed> fbs, string fuelbedName)
+        {
+            return fbs.Find(fb => Path.GetFileNameWithoutExtension(fb.FuelbedFileName) == fuelbedName);
+        }
+
+        /// <summary>
         /// This is a substring test on the name, not a path comparison.
         /// </summary>
         public static bool IsReferenceFB(string fbName)

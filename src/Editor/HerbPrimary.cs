@@ -149,9 +149,8 @@ namespace FFT.Editor
                 if (rep.IsChanged)
                 {
                     Changes changes = rep.GetValidChanges();
-                    // The first fuelbed whose file name contains the row's name receives the
-                    // changes.
-                    match = _fbs.Find(name => name.FuelbedFileName.Contains(changes.fuelbedName));
+                    // The fuelbed the row is named after receives the changes.
+                    match = EditorUtils.FindFuelbed(_fbs, changes.fuelbedName);
                     if (match != null)
                     {
                         // Matches with index values from GetValidChanges and constructor order

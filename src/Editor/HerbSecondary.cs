@@ -145,9 +145,8 @@ namespace FFT.Editor
                 if (rep.IsChanged)
                 {
                     Changes changes = rep.GetValidChanges();
-                    // Substring match on the file name, where the first hit wins. With no match,
-                    // the changes are not written anywhere.
-                    match = _fbs.Find(name => name.FuelbedFileName.Contains(changes.fuelbedName));
+                    // With no match, the changes are not written anywhere.
+                    match = EditorUtils.FindFuelbed(_fbs, changes.fuelbedName);
                     if (match != null)
                     {
                         // Matches with index values from GetValidChanges and constructor order

@@ -68,7 +68,7 @@ namespace FFT.Editor
                     Changes changes = lfr.GetValidChanges();
 
                     // now find fuelbed associated with changes struct we just made
-                    Fuelbed fb = _fbs.Find(name => name.FuelbedFileName.Contains(changes.fuelbedName));
+                    Fuelbed fb = EditorUtils.FindFuelbed(_fbs, changes.fuelbedName);
                     if (fb != null)
                     {
                         var indices = changes.changedIndices;

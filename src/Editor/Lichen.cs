@@ -37,7 +37,7 @@ namespace FFT.Editor {
             foreach (LichenRep rep in _rows) {
                 if (rep.IsChanged) {
                     Changes c = rep.GetValidChanges();
-                    Fuelbed fb = _fbs.Find(name => name.FuelbedFileName.Contains(c.fuelbedName));
+                    Fuelbed fb = EditorUtils.FindFuelbed(_fbs, c.fuelbedName);
                     if (fb != null) {
                         bool[] changedIndices = c.changedIndices;
                         if (changedIndices[1])

@@ -149,9 +149,7 @@ namespace FFT.Editor {
             foreach (LitterRep rep in _rows) {
                 if (rep.IsChanged && !rep.Readonly) {
                     Changes c = rep.GetValidChanges();
-                    // Matches on a substring of the file path, so the first fuelbed whose path
-                    // contains the row name is used.
-                    Fuelbed fb = _fbs.Find(name => name.FuelbedFileName.Contains(c.fuelbedName));
+                    Fuelbed fb = EditorUtils.FindFuelbed(_fbs, c.fuelbedName);
                     if (fb != null) {
                         bool[] changedIndices = c.changedIndices;
                         if (changedIndices[1])

@@ -205,9 +205,8 @@ namespace FFT.Editor
                     Changes changes = uls.GetValidChanges();
 
                     // now find fuelbed associated with changes struct we just made
-                    Fuelbed fb = _fbs.Find(name => name.FuelbedFileName.Contains(changes.fuelbedName));
-                    // Find takes the first fuelbed in list order whose path contains the row's
-                    // name. If none matches, nothing is written for this row.
+                    Fuelbed fb = EditorUtils.FindFuelbed(_fbs, changes.fuelbedName);
+                    // If none matches, nothing is written for this row.
                     if (fb != null)
                     {
                         var indices = changes.changedIndices;

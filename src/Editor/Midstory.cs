@@ -88,9 +88,8 @@ namespace FFT.Editor
                     // Called only for changed rows. Absent rows are cleared in here, so their
                     // blanks are what gets written.
                     Changes changes = row.GetValidChanges();
-                    // Matching is by substring: the first fuelbed whose file name contains the
-                    // row's name is used. With no match, the row writes nothing.
-                    Fuelbed fb = _fbs.Find(name => name.FuelbedFileName.Contains(changes.fuelbedName));
+                    // With no match, the row writes nothing.
+                    Fuelbed fb = EditorUtils.FindFuelbed(_fbs, changes.fuelbedName);
 
                     // If the fuelbed does exist...
                     if (fb != null)

@@ -38,7 +38,7 @@ namespace FFT.Editor {
             foreach (MossRep rep in _rows) {
                 if (rep.IsChanged && !rep.Readonly) {
                     Changes c = rep.GetValidChanges();
-                    Fuelbed fb = _fbs.Find(name => name.FuelbedFileName.Contains(c.fuelbedName));
+                    Fuelbed fb = EditorUtils.FindFuelbed(_fbs, c.fuelbedName);
                     // Maps the selected moss description back to the stored type code.
                     ConstantItems mosses = new ConstantItems(EditorConstants.GetMossType());
                     if (fb != null) {

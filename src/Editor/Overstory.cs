@@ -68,9 +68,8 @@ namespace FFT.Editor
                 if (toc.IsChanged)
                 {
                     var changes = toc.GetValidChanges();
-                    // Picks the first fuelbed whose file name contains the row's name. No write
-                    // happens when none matches.
-                    fb = _fbs.Find((name) => name.FuelbedFileName.Contains(changes.fuelbedName));
+                    // No write happens when none matches.
+                    fb = EditorUtils.FindFuelbed(_fbs, changes.fuelbedName);
                     if (fb != null)
                     {
                         ar = changes.changedIndices;

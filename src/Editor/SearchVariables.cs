@@ -391,9 +391,8 @@ namespace FFT.Editor
                     Changes changes = svr.GetValidChanges();
 
                     // now find fuelbed associated with changes struct we just made
-                    Fuelbed fb = _fbs.Find(name => name.FuelbedFileName.Contains(changes.fuelbedName));
-                    // Find takes the first fuelbed in list order whose path contains the row's
-                    // name. With no match, nothing is written for this row.
+                    Fuelbed fb = EditorUtils.FindFuelbed(_fbs, changes.fuelbedName);
+                    // With no match, nothing is written for this row.
                     if (fb != null)
                     {
                         var indices = changes.changedIndices;

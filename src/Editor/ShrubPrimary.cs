@@ -91,9 +91,8 @@ namespace FFT.Editor
                     // GetValidChanges also resets the tracked originals, so a second save without
                     // new edits finds nothing to write.
                     var valids = row.GetValidChanges();
-                    // Rows hold a short name, and the first fuelbed whose file name contains it
-                    // receives the values.
-                    var curr = _fbs.Find(name => name.FuelbedFileName.Contains(valids.fuelbedName));
+                    // Rows hold a short name, and the fuelbed of that name receives the values.
+                    var curr = EditorUtils.FindFuelbed(_fbs, valids.fuelbedName);
                     if (curr != null)
                     {
                         var changes = valids.changedIndices;

@@ -79,9 +79,8 @@ namespace FFT.Editor
                     // GetValidChanges resets the tracked originals, so each edit is written once
                     // and a repeated save finds nothing.
                     var valids = row.GetValidChanges();
-                    // The first fuelbed whose file name contains the row's name is the one
-                    // updated.
-                    var curr = _fbs.Find(name => name.FuelbedFileName.Contains(valids.fuelbedName));
+                    // The fuelbed the row is named after is the one updated.
+                    var curr = EditorUtils.FindFuelbed(_fbs, valids.fuelbedName);
                     if (curr != null)
                     {
                         var changes = valids.changedIndices;

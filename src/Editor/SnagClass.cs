@@ -149,9 +149,8 @@ namespace FFT.Editor
                     // to.
                     bool[] changedIndices;
                     Changes changes = row.GetValidChanges();
-                    // The first fuelbed whose file name contains the row's name receives the
-                    // changes. With no match, nothing is written.
-                    Fuelbed fb = _fbs.Find(name => name.FuelbedFileName.Contains(changes.fuelbedName));
+                    // With no match, nothing is written.
+                    Fuelbed fb = EditorUtils.FindFuelbed(_fbs, changes.fuelbedName);
 
                     // If the fuelbed does exist...
                     if (fb != null)

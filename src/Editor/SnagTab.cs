@@ -183,9 +183,8 @@ namespace FFT.Editor
                     // Only rows flagged as changed get here. An absent row is blanked inside this
                     // call first.
                     Changes changes = row.GetValidChanges();
-                    // The first fuelbed whose file name contains the row's name is used. With no
-                    // match, this row writes nothing.
-                    Fuelbed fb = _fbs.Find(name => name.FuelbedFileName.Contains(changes.fuelbedName));
+                    // With no match, this row writes nothing.
+                    Fuelbed fb = EditorUtils.FindFuelbed(_fbs, changes.fuelbedName);
 
                     // If the fuelbed does exist...
                     if (fb != null)

@@ -144,8 +144,7 @@ namespace FFT.Editor
                 if (rep.IsChanged)
                 {
                     Changes changes = rep.GetValidChanges();
-                    // The row is matched by substring of the file name, and the first hit wins.
-                    match = _fbs.Find(name => name.FuelbedFileName.Contains(changes.fuelbedName));
+                    match = EditorUtils.FindFuelbed(_fbs, changes.fuelbedName);
                     if (match != null)
                     {
                         // Matches with index values from GetValidChanges and constructor order

@@ -65,9 +65,8 @@ namespace FFT.Editor
                 if (item.IsChanged)
                 {
                     var changes = item.GetValidChanges();
-                    // This takes the first fuelbed whose file name contains the row's name. A row
-                    // with no match is not saved.
-                    var fbM = _fbs.Find(name => name.FuelbedFileName.Contains(changes.fuelbedName));
+                    // A row with no match is not saved.
+                    var fbM = EditorUtils.FindFuelbed(_fbs, changes.fuelbedName);
 
                     if (fbM != null)
                     {

@@ -183,9 +183,8 @@ namespace FFT.Editor
                     // Called only when the row reports a change. An absent row is blanked in here
                     // before the comparison.
                     Changes changes = row.GetValidChanges();
-                    // The first fuelbed whose file name contains the row's name gets the changes.
                     // If none matches, nothing is written for this row.
-                    Fuelbed fb = _fbs.Find(name => name.FuelbedFileName.Contains(changes.fuelbedName));
+                    Fuelbed fb = EditorUtils.FindFuelbed(_fbs, changes.fuelbedName);
 
                     // If the fuelbed does exist...
                     if (fb != null)

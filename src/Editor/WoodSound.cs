@@ -111,9 +111,8 @@ namespace FFT.Editor
                     // GetValidChanges resets the tracked originals, so a repeated save writes
                     // nothing new.
                     var valids = row.GetValidChanges();
-                    // The first fuelbed whose file name contains the row's name receives the
-                    // values.
-                    var curr = _fbs.Find(name => name.FuelbedFileName.Contains(valids.fuelbedName));
+                    // The fuelbed the row is named after receives the values.
+                    var curr = EditorUtils.FindFuelbed(_fbs, valids.fuelbedName);
                     if (curr != null)
                     {
                         var changes = valids.changedIndices;
