@@ -89,6 +89,35 @@ namespace FFT.Tests
         }
 
         [Fact]
+        public void AfterSaveAsTheRebuiltDescriptionTabSavesToTheRenamedFile()
+        {
+            string dir = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Path.GetRandomFileName())).FullName;
+            File.Copy(Shipped("FB_0052_FCCS.xml"), Path.Combine(dir, "burn.xml"));
+            Fuelbed fb = new Fuelbed(Path.Combine(dir, "burn.xml"));
+            fb.ReadFile();
+            List<Fuelbed> fbs = new List<Fuelbed> { fb };
+            Description tab = new Description(fbs);
+
+            // Save As, as SaveChanged does for an own fuelbed: a new name in its folder, written.
+            fb.FuelbedFileName = Path.Combine(dir, "burn_v2.xml");
+            fb.WriteFile();
+            fb.Modified = false;
+            // The rows built before the rename name no fuelbed now, so FBEditor has
+            // TabObjectManager.InitBuiltTabs rebuild every built tab from the fuelbeds.
+            Assert.Null(EditorUtils.FindFuelbed(fbs, tab.Rows()[0].Fuelbed));
+            tab = new Description(fbs);
+            tab.Rows()[0].FuelbedDescription = "Edited after Save As";
+            tab.SaveValidChanges();
+            Assert.True(fb.Modified);
+            fb.WriteFile();
+
+            Fuelbed read = new Fuelbed(Path.Combine(dir, "burn_v2.xml"));
+            read.ReadFile();
+            Directory.Delete(dir, true);
+            Assert.Equal("Edited after Save As", read["/FCCS_file/fuelbed_description"]);
+        }
+
+        [Fact]
         public void MetricStemDensityIsCheckedAgainstTheAcreLimitInHectares()
         {
             // 20000 stems/ha is about 8100 stems/acre, well under the 50000/acre limit.

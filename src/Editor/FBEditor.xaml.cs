@@ -283,9 +283,9 @@ namespace FFT.Editor
                             }
                         }
 
-                        // Rebuilds the visible tab from the replaced fuelbeds; unlike tab
-                        // switching, this passes true.
-                        _tabManager.InitTab(_tabState.tabId, _fbs, true);
+                        // Rebuilds every built tab, the visible one included, from the replaced
+                        // fuelbeds, so rows take the new file names and later edits find them.
+                        _tabManager.InitBuiltTabs(_fbs);
                     }
                     else
                     {

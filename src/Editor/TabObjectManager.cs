@@ -272,6 +272,18 @@ namespace FFT.Editor
             }
 
         }
+
+        /// <summary>
+        /// Rebuilds every tab built so far from fbs, so their rows carry the fuelbeds' current file
+        /// names, as after SaveChanged has saved fuelbeds under new names.
+        /// </summary>
+        public void InitBuiltTabs(List<Fuelbed> fbs)
+        {
+            foreach (TabIds key in new List<TabIds>(_tabs.Keys))
+            {
+                InitTab(key, fbs, true);
+            }
+        }
         
         /// <summary>
         /// Each tab saves independently. An exception from one tab is reported and the loop moves
