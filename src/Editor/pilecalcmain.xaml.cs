@@ -343,8 +343,13 @@ namespace FFT.Editor
 
         private void cmdAddPileGroup_Click(object sender, System.Windows.RoutedEventArgs e)
         {
-            // make sure the species percents sum to 100 if they are filled in
-            if (testSumTo100())
+            // _pg's rules, run by the bindings, must all pass, and the species percents must
+            // sum to 100 if they are filled in
+            if (!_pg.IsValid)
+            {
+                System.Windows.MessageBox.Show("Some inputs are invalid. Please correct invalid cells.", "Invalid input!");
+            }
+            else if (testSumTo100())
             {
                 stackPanelGridInputs.Visibility = System.Windows.Visibility.Visible;
                 insertRowFromForm();
