@@ -1447,9 +1447,8 @@ namespace FFT
 
         private string GetFCCSVersion()
         {
-            string java = "java";
             string jarArgs = " -cp fuelbed.jar com.sti.fuelbed.util.GetManifestVersion";
-            return GetAppVersion(java, jarArgs, Constants.APP_DIR_FCCS, false);
+            return GetAppVersion(RunCalculator.JavaExe(), jarArgs, Constants.APP_DIR_FCCS, false);
         }
 
         private string GetFEPSVersion()

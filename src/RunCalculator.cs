@@ -47,6 +47,23 @@ namespace FFT
             }
         }
 
+        /// <summary>
+        /// The java the calculators run: "java" from the PATH, or the one in App.JavaPath when
+        /// MainWindow found it elsewhere.
+        /// </summary>
+        public static string JavaExe()
+        {
+            string javaExe = "java";
+            App app = (App)Application.Current;
+            // JavaPath is prefixed directly to "java" with no separator added, so it must
+            // end with a directory separator.
+            if (app.JavaPath != null && app.JavaPath.Length > 0)
+            {
+                javaExe = string.Format("{0}java", app.JavaPath);
+            }
+            return javaExe;
+        }
+
         public static bool RunFCCS(List<string> files, EnvironmentalVariablesScenario es)
         {
             if (File.Exists(Constants.CALCULATOR_FCCS_FULLPATH))
@@ -73,16 +90,7 @@ namespace FFT
                     args.Append(string.Join(" ", quotedFiles));
                     Trace.WriteLine(args.ToString());
 
-                    string javaExe = "java";
-                    App app = (App)Application.Current;
-                    // JavaPath is prefixed directly to "java" with no separator added, so it must
-                    // end with a directory separator.
-                    if (app.JavaPath != null && app.JavaPath.Length > 0)
-                    {
-                        javaExe = string.Format("{0}java", app.JavaPath);
-                    }
-
-                    ProcessStartInfo psi = new ProcessStartInfo(javaExe, args.ToString());
+                    ProcessStartInfo psi = new ProcessStartInfo(JavaExe(), args.ToString());
                     RunProcess rp = new RunProcess();
                     rp.Run(psi, false, false);
 
@@ -389,7 +397,7 @@ namespace FFT
         {
             // The pile calculator is expected to print comma-separated values to standard output.
             string arguments = string.Format(@" -jar {0} ""{1}"" FFT_INVOKED", Constants.CALCULATOR_PILES_FULLPATH, infile);
-            ProcessStartInfo psi = new ProcessStartInfo("java", arguments.ToString());
+            ProcessStartInfo psi = new ProcessStartInfo(JavaExe(), arguments.ToString());
 
             RunProcess rp = new RunProcess();
             rp.Run(psi, false, false);
