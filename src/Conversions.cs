@@ -220,8 +220,11 @@ namespace FFT
 
         public static string FToC(bool isMetric, string convertMe)
         {
-            // The parse runs even when isMetric is false, so bad input throws even when no
-            // conversion is wanted.
+            // With no conversion wanted the value is passed back as it is, unparsed.
+            if (!isMetric)
+            {
+                return convertMe;
+            }
             float val = float.Parse(convertMe, CultureInfo.CurrentCulture.NumberFormat);
             val -= 32.0f;
             return isMetric?Conversions.Converter(val.ToString(), 0.55556f):convertMe;
@@ -275,8 +278,9 @@ namespace FFT
         }
 
         /// <summary>
-        /// Only '.' is treated as the decimal separator. Text without one, or with an empty side
-        /// such as "12." or ".5", is returned as is.
+        /// Only '.' is treated as the decimal separator, whatever the culture, and the result
+        /// keeps it. Text without one, or with an empty side such as "12." or ".5", is returned
+        /// as is.
         /// </summary>
         public static string FormatNumber(string num)
         {
@@ -297,13 +301,13 @@ namespace FFT
                     if (numParts[0] == "0" && sigDigits != digits)
                     {
                         sigDigits += 2;
-                        num = Math.Round(double.Parse(string.Format("{0}.{1}", numParts[0], numParts[1])), sigDigits).ToString();
+                        num = Math.Round(double.Parse(string.Format("{0}.{1}", numParts[0], numParts[1]), CultureInfo.InvariantCulture), sigDigits).ToString(CultureInfo.InvariantCulture);
                     }
                     else
                     {
                         // Everything else, including all-zero fractions such as "3.000", is
                         // rounded to 2 places. Example: "12.3456" becomes 12.35.
-                        num = Math.Round(double.Parse(string.Format("{0}.{1}", numParts[0], numParts[1])), 2).ToString();
+                        num = Math.Round(double.Parse(string.Format("{0}.{1}", numParts[0], numParts[1]), CultureInfo.InvariantCulture), 2).ToString(CultureInfo.InvariantCulture);
                     }
                 }
             }

@@ -114,9 +114,11 @@ namespace FFT
                         
             try
             {
-                Process p = Process.Start(startInfo);
-                p.WaitForExit();
-                result = (p.ExitCode == 0) ? true : false;
+                using (Process p = Process.Start(startInfo))
+                {
+                    p.WaitForExit();
+                    result = (p.ExitCode == 0) ? true : false;
+                }
             }
             catch (Exception)
             {
@@ -506,7 +508,8 @@ namespace FFT
         {
             foreach (string k in tracker.Keys)
             {
-                string rtn = GetPropValueFromString<T>(thiss, k).ToString();
+                // "Present" is read as a bool, as Changed reads it.
+                string rtn = ("Present".Equals(k)) ? GetPropValueFromBool<T>(thiss, k).ToString() : GetPropValueFromString<T>(thiss, k).ToString();
                 tracker[k].Original = rtn;
             }
         }

@@ -1,7 +1,9 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
+using System.Threading;
 using System.Xml.Linq;
 using FFT;
 using FFT.Editor;
@@ -41,6 +43,7 @@ namespace FFT.Tests
             row.Species = "80 = Pseudotsuga menziesii\n20 = Tsuga heterophylla";
             tab.SaveValidChanges();
             Assert.True(fb.Modified);
+            Assert.False(row.IsChanged);
 
             // What SaveChanged does for a reference fuelbed: a new number, then write and check.
             fb.FuelbedId = EditorUtils.GetFbNumber(fb.FuelbedId, new HashSet<string> { "52u1" }).GetComposite();
@@ -197,6 +200,24 @@ namespace FFT.Tests
             Assert.False(ValidateXML.Validate(notXml + ".missing"));
             File.Delete(notXml);
             File.Delete(otherRoot);
+        }
+
+        [Fact]
+        public void FileValuesKeepTheirDecimalPointUnderACommaCulture()
+        {
+            CultureInfo culture = Thread.CurrentThread.CurrentCulture;
+            try
+            {
+                Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
+                Fuelbed fb = new Fuelbed(Shipped("FB_0052_FCCS.xml"));
+                fb.ReadFile();
+                // What each tab shows for a value with a unit.
+                Assert.Equal("1.5", FBUtils.GetVal(fb.GetFatValue("/FCCS_file/fuelbed/moss_lichen_litter/moss/depth"), false));
+            }
+            finally
+            {
+                Thread.CurrentThread.CurrentCulture = culture;
+            }
         }
     }
 }
