@@ -483,6 +483,13 @@ namespace FFT
                 return;
             }
 
+            // The changed unit selected again, after Cancel below, keeps its edits and has
+            // nothing to load.
+            if (lbBurnUnits.SelectedItem == _currentBurnUnit)
+            {
+                return;
+            }
+
             MessageBoxResult result = MessageBoxResult.No;
             // The newly clicked unit (null for none), which a save below deselects.
             object clicked = lbBurnUnits.SelectedItem;
@@ -492,6 +499,13 @@ namespace FFT
                                             "Save unit?", MessageBoxButton.YesNoCancel);
                 if (MessageBoxResult.Yes == result)
                     loadSaveBurnUnitForm();
+            }
+
+            // Cancel keeps the current unit and its edits, and selects it again.
+            if (MessageBoxResult.Cancel == result)
+            {
+                lbBurnUnits.SelectedItem = _currentBurnUnit;
+                return;
             }
 
             // A unit left unsaved is reread from its file so its unsaved in-memory edits are
@@ -1209,7 +1223,11 @@ namespace FFT
             else
             {
                 lbBurnUnits.SelectedIndex = -1;
-                makeNewUnit();
+                // Cancel at the prompt this deselection raises selects the unit again and keeps it.
+                if (-1 == lbBurnUnits.SelectedIndex)
+                {
+                    makeNewUnit();
+                }
             }
         }
 
@@ -1274,6 +1292,8 @@ namespace FFT
         {
             if (lbSelectedFuelbeds.Items.Count > 0)
             {
+                // Every listed fuelbed leaves the list, as every one leaves the unit.
+                lbSelectedFuelbeds.SelectAll();
                 RemoveSelectedFuelbeds();
                 _currentBurnUnit.Fuelbeds.Clear();
             }
