@@ -75,7 +75,7 @@ namespace FFT
             if (v.Contains("5.1") || v.Contains("5.2"))
                 os = "Windows XP";
             else if (v.Contains("6.0"))
-                os = "Windows ";
+                os = "Windows Vista";
             else if (v.Contains("6.1"))
                 os = "Windows 7";
             else if (v.Contains("6.2"))
@@ -96,7 +96,7 @@ namespace FFT
             sb.Append(String.Format("FFT build = {0}:{1}:{2}\n", t.Item1, t.Item2, t.Item3));
             sb.Append(String.Format("Date = {0}\n", DateTime.Now.ToString()));
             sb.Append(String.Format("OS = {0}\n", GetOSVersion()));
-            sb.Append(String.Format("Install directory = {0}\n", Directory.GetCurrentDirectory()));
+            sb.Append(String.Format("Install directory = {0}\n", AppDomain.CurrentDomain.BaseDirectory));
             sb.Append(String.Format("Email = {0}\n", emailAddress));
             sb.Append(String.Format("\n{0}\n", e.Message));
             sb.Append(String.Format("\n{0}\n", e.StackTrace));

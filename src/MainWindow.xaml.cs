@@ -20,8 +20,7 @@ namespace FFT
             (Application.Current as App).JavaPath = CheckAndSetJava();
 
             string dir = System.IO.Path.GetDirectoryName(Process.GetCurrentProcess().MainModule.FileName);
-            // Relative paths, such as the splash images and the install directory in error
-            // reports, resolve against the executable's folder.
+            // Relative paths, such as the splash images, resolve against the executable's folder.
             Directory.SetCurrentDirectory(dir);
 
             // When the splash is off, InitializeComponent never runs, so the named controls stay
@@ -161,7 +160,8 @@ namespace FFT
 
         public void Dispose()
         {
-            _timer.Dispose();
+            // With the splash switched off no timer was made.
+            _timer?.Dispose();
         }
     }
 }

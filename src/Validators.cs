@@ -224,9 +224,9 @@ namespace FFT
             // forms.
             const string NUM_REGEX = @"\d+";
             const string SINGLE_REGEX = "^" + NUM_REGEX + "$";
-            // Not anchored: it only needs two numbers joined by one separator somewhere, so the
-            // anchored single form must be tested first.
-            const string LIST_REGEX = NUM_REGEX + "[ ,]" + NUM_REGEX;
+            // Not anchored: it only needs two numbers joined by separators somewhere, such as
+            // "1,2" or "1, 2", so the anchored single form must be tested first.
+            const string LIST_REGEX = NUM_REGEX + "[ ,]+" + NUM_REGEX;
             const string RANGE_REGEX = "^" + NUM_REGEX + @"\s?-\s?" + NUM_REGEX + "$";
 
             var num = new Regex(NUM_REGEX);

@@ -129,7 +129,8 @@ namespace FFT
             dgFBs.ItemsSource = null;
             dgFBs.ItemsSource = _buv.Data;
 
-            var pcts = GetDefaultPercents(_bu.Fuelbeds.Count);
+            // One share per grid row; a fuelbed whose file is missing has no row.
+            var pcts = GetDefaultPercents(_buv.Data.Count);
             // put in new percents
             foreach (FuelbedValidator row in _buv.Data)
             {
