@@ -69,7 +69,7 @@ namespace FFT.Editor
         {
             ListBox lb = (ListBox)sender;
             // Duplicates are skipped, so the joined result never repeats an entry.
-            if (!this._changeAgents.Contains((String)lb.SelectedItems[0]))
+            if (-1 != lb.SelectedIndex && !this._changeAgents.Contains((String)lb.SelectedItems[0]))
             {
                 this._changeAgents.Add((String)lb.SelectedItems[0]);
             }

@@ -69,7 +69,7 @@ namespace FFT.Editor
         {
             ListBox lb = (ListBox)sender;
             // A cover type already chosen is not added twice.
-            if (!this._ctypes.Contains((String)lb.SelectedItems[0]))
+            if (-1 != lb.SelectedIndex && !this._ctypes.Contains((String)lb.SelectedItems[0]))
             {
                 this._ctypes.Add((String)lb.SelectedItems[0]);
             }

@@ -69,7 +69,7 @@ namespace FFT.Editor
         {
             ListBox lb = (ListBox)sender;
             // A repeated double-click on the same ecoregion leaves the list unchanged.
-            if (!this._ecoregions.Contains((String)lb.SelectedItems[0]))
+            if (-1 != lb.SelectedIndex && !this._ecoregions.Contains((String)lb.SelectedItems[0]))
             {
                 this._ecoregions.Add((String)lb.SelectedItems[0]);
             }
