@@ -118,6 +118,17 @@ namespace FFT.Tests
         }
 
         [Fact]
+        public void DescriptionTabIsValidAfterAValidEdit()
+        {
+            Fuelbed fb = new Fuelbed(Shipped("FB_0052_FCCS.xml"));
+            fb.ReadFile();
+            Description description = new Description(new List<Fuelbed> { fb });
+            description.Rows()[0].FuelbedName = "Renamed";
+            Assert.Null(description.Rows()[0]["FuelbedName"]);
+            Assert.True(description.IsValid());
+        }
+
+        [Fact]
         public void MetricStemDensityIsCheckedAgainstTheAcreLimitInHectares()
         {
             // 20000 stems/ha is about 8100 stems/acre, well under the 50000/acre limit.

@@ -197,7 +197,7 @@ using System.ComponentModel;
             bool isValid = true;
             foreach (DescriptionRep cur in _rows)
             {
-                if (cur.IsChanged)
+                if (!cur.IsValid)
                 {
                     isValid = false;
                     break;

@@ -355,7 +355,7 @@ namespace FFT.Editor
             bool isValid = true;
             foreach (SearchVariablesRep cur in _rows)
             {
-                if (cur.IsChanged)
+                if (!cur.IsValid)
                 {
                     isValid = false;
                     break;
