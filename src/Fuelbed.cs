@@ -417,14 +417,15 @@ namespace FFT
                     output = outfile.XPathSelectElement(compressedPath);
                 }
                 i++;
-                // Creates each missing level under the last one found, re-selecting after each add
-                // so the next level goes under the new element.
+                // Creates each missing level under the last one found, recording its path so the
+                // main loop reuses it, and re-selecting after each add so the next level goes
+                // under the new element.
                 while (i < length)
                 {
-                    elementsCreated.Add(compressedPath);
                     output.Add(new XElement(xpath[i]));
                     i++;
                     compressedPath = CombineToo(xpath, i);
+                    elementsCreated.Add(compressedPath);
                     output = outfile.XPathSelectElement(compressedPath);
                 }
             }

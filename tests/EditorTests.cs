@@ -129,6 +129,25 @@ namespace FFT.Tests
         }
 
         [Fact]
+        public void ASpeciesListFirstInItsLayerIsWrittenIntoTheOneLayerElement()
+        {
+            XDocument doc = XDocument.Load(Shipped("FB_0052_FCCS.xml"));
+            XElement overstory = doc.Descendants("overstory").Single();
+            XElement species = overstory.Element("species");
+            species.Remove();
+            overstory.AddFirst(species);
+            Fuelbed fb = new Fuelbed(TempFile(doc.ToString()));
+            fb.ReadFile();
+            fb.WriteFile();
+
+            List<XElement> written = XDocument.Load(fb.FuelbedFileName).Descendants("overstory").ToList();
+            File.Delete(fb.FuelbedFileName);
+            Assert.Single(written);
+            Assert.Equal("180", written[0].Element("height").Value);
+            Assert.Equal(3, written[0].Descendants("tsn").Count());
+        }
+
+        [Fact]
         public void MetricStemDensityIsCheckedAgainstTheAcreLimitInHectares()
         {
             // 20000 stems/ha is about 8100 stems/acre, well under the 50000/acre limit.
