@@ -155,6 +155,7 @@ namespace FFT.Tests
             Assert.Null(row["StemDensity"]);
             row.StemDensity = "130000";
             Assert.NotNull(row["StemDensity"]);
+            Assert.Null(new UnderstoryRep(new[] { "52", "20", "6.1", "1.52", "20000", "12.7", "100 = Tsuga heterophylla" }, true)["StemDensity"]);
         }
 
         [Fact]
