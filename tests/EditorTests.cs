@@ -77,6 +77,10 @@ namespace FFT.Tests
             tab.Rows()[0].Height = "150";
             tab.Rows()[1].Height = "120";
             tab.SaveValidChanges();
+            SquirrelMiddens middens = new SquirrelMiddens(fbs, false);
+            middens.Rows()[1].Present = true;
+            middens.Rows()[1].Depth = "2";
+            middens.SaveValidChanges();
             fbs.ForEach(fb => fb.WriteFile());
 
             Fuelbed burn2 = new Fuelbed(Path.Combine(dir, "burn2.xml"));
@@ -86,6 +90,8 @@ namespace FFT.Tests
             Directory.Delete(dir, true);
             Assert.Equal("150", burn2["/FCCS_file/fuelbed/canopy/trees/overstory/height"]);
             Assert.Equal("120", burn["/FCCS_file/fuelbed/canopy/trees/overstory/height"]);
+            Assert.Equal("0", burn2["/FCCS_file/fuelbed/ground_fuel/squirrel_middens/depth"]);
+            Assert.Equal("2", burn["/FCCS_file/fuelbed/ground_fuel/squirrel_middens/depth"]);
         }
 
         [Fact]
