@@ -483,9 +483,9 @@ namespace FFT.Editor
                     {
                         if (grid.SelectedItem is PileRowRep)
                         {
-                            // Uses the index of CurrentItem in the grid to find the row to remove
-                            // and load.
-                            populateFormFromRow(grid.Items.IndexOf(grid.CurrentItem));
+                            // The clicked row is found in the backing list, whose order differs
+                            // from the grid's once a column has been sorted.
+                            populateFormFromRow(_pileInputs.IndexOf((PileRowRep)grid.SelectedItem));
                             // Re-applies the species 2 enable state for the loaded percents, since
                             // BecameSet enabled it.
                             checkSumSpeciesPercents();
