@@ -4,6 +4,7 @@ using System.Collections.ObjectModel;
 using System.IO;
 using System.Linq;
 using System.Diagnostics;
+using System.Globalization;
 using System.Data;
 using System.Text.RegularExpressions;
 using System.Windows;
@@ -171,11 +172,11 @@ namespace FFT
             {
                 // A maximized window saves the origin and the primary screen size instead of its
                 // own bounds, e.g. "0,0,1920,1080" on a 1920 by 1080 screen.
-                selectorDimensions = String.Format("0,0,{0},{1}", SystemParameters.PrimaryScreenWidth, SystemParameters.PrimaryScreenHeight);
+                selectorDimensions = String.Format(CultureInfo.InvariantCulture, "0,0,{0},{1}", SystemParameters.PrimaryScreenWidth, SystemParameters.PrimaryScreenHeight);
             }
             else
             {
-                selectorDimensions = String.Format("{0},{1},{2},{3}", Left, Top, Width, Height);
+                selectorDimensions = String.Format(CultureInfo.InvariantCulture, "{0},{1},{2},{3}", Left, Top, Width, Height);
             }
             configuration.Add(Tuple.Create(Constants.CONFIG_FBSELECTOR_DIMENSIONS, selectorDimensions));
             // Set only by RunFuelbedEditor, so this holds the editor size from this session.

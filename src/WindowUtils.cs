@@ -4,6 +4,7 @@ using System.CodeDom.Compiler;
 using System.Collections.Generic;
 using System.Data;
 using System.Diagnostics;
+using System.Globalization;
 using System.IO;
 using System.IO.Compression;
 using System.Linq.Expressions;
@@ -417,12 +418,12 @@ namespace FFT
         {
             double w_width_max = SystemParameters.PrimaryScreenWidth; // get the primary screen width
             double w_height_max = SystemParameters.PrimaryScreenHeight; // get the primary screen height
-            // double.Parse uses the current culture and throws on null or non-numeric text, so
-            // saved values must be written in that format.
-            double w_width_to_set = double.Parse(width);
-            double w_height_to_set = double.Parse(height);
-            double window_top = double.Parse(inLeft);
-            double window_left = double.Parse(inTop);
+            // Values are read in the invariant culture, as the callers write them (a comma
+            // separates the values), and double.Parse throws on null or non-numeric text.
+            double w_width_to_set = double.Parse(width, CultureInfo.InvariantCulture);
+            double w_height_to_set = double.Parse(height, CultureInfo.InvariantCulture);
+            double window_top = double.Parse(inLeft, CultureInfo.InvariantCulture);
+            double window_left = double.Parse(inTop, CultureInfo.InvariantCulture);
             // window_top carries inLeft and is applied to Left; window_left carries inTop and is
             // applied to Top. Size is compared to the primary screen. Position must only be
             // non-negative.

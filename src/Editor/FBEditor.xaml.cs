@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
+using System.Globalization;
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
@@ -334,8 +335,8 @@ namespace FFT.Editor
                 // Written as "Left,Top,Width,Height", the format the constructor splits. A
                 // maximized window is stored as the full primary screen at 0,0.
                 _windowDimensions = WindowState == WindowState.Maximized
-                    ? string.Format("0,0,{0},{1}", SystemParameters.PrimaryScreenWidth, SystemParameters.PrimaryScreenHeight)
-                    : string.Format("{0},{1},{2},{3}", this.Left, this.Top, this.Width, this.Height);
+                    ? string.Format(CultureInfo.InvariantCulture, "0,0,{0},{1}", SystemParameters.PrimaryScreenWidth, SystemParameters.PrimaryScreenHeight)
+                    : string.Format(CultureInfo.InvariantCulture, "{0},{1},{2},{3}", this.Left, this.Top, this.Width, this.Height);
                 // When reached from the Closed event, the window is already closed and not active,
                 // so Close is not called again.
                 if (this.IsActive) Close();
