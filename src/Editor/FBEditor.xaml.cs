@@ -819,6 +819,7 @@ namespace FFT.Editor
 
                             string tempfile = WriteTempPilefile(piles);
                             string[] loadings = RunCalculator.RunPileCalculator(tempfile);
+                            System.IO.File.Delete(tempfile);
 
                             // Indices 0 to 2 are read before any state changes. A result with
                             // fewer than three values throws into the catch and leaves the row as
