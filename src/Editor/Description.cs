@@ -189,7 +189,7 @@ using System.ComponentModel;
         }
 
         /// <summary>
-        /// Checks if all changes in grid are valid
+        /// Checks that every row of the grid holds valid values
         /// </summary>
         /// <returns></returns>
         public bool IsValid()

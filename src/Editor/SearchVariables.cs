@@ -347,7 +347,7 @@ namespace FFT.Editor
         }
 
         /// <summary>
-        /// Checks if all changes in grid are valid
+        /// Checks that every row of the grid holds valid values
         /// </summary>
         /// <returns></returns>
         public bool IsValid()
