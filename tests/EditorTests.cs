@@ -80,6 +80,10 @@ namespace FFT.Tests
             tab.Rows()[0].Height = "150";
             tab.Rows()[1].Height = "120";
             tab.SaveValidChanges();
+            SquirrelMiddens middens = new SquirrelMiddens(fbs, false);
+            middens.Rows()[1].Present = true;
+            middens.Rows()[1].Depth = "2";
+            middens.SaveValidChanges();
             fbs.ForEach(fb => fb.WriteFile());
 
             Fuelbed burn2 = new Fuelbed(Path.Combine(dir, "burn2.xml"));
@@ -89,6 +93,8 @@ namespace FFT.Tests
             Directory.Delete(dir, true);
             Assert.Equal("150", burn2["/FCCS_file/fuelbed/canopy/trees/overstory/height"]);
             Assert.Equal("120", burn["/FCCS_file/fuelbed/canopy/trees/overstory/height"]);
+            Assert.Equal("0", burn2["/FCCS_file/fuelbed/ground_fuel/squirrel_middens/depth"]);
+            Assert.Equal("2", burn["/FCCS_file/fuelbed/ground_fuel/squirrel_middens/depth"]);
         }
 
         [Fact]
@@ -121,6 +127,36 @@ namespace FFT.Tests
         }
 
         [Fact]
+        public void DescriptionTabIsValidAfterAValidEdit()
+        {
+            Fuelbed fb = new Fuelbed(Shipped("FB_0052_FCCS.xml"));
+            fb.ReadFile();
+            Description description = new Description(new List<Fuelbed> { fb });
+            description.Rows()[0].FuelbedName = "Renamed";
+            Assert.Null(description.Rows()[0]["FuelbedName"]);
+            Assert.True(description.IsValid());
+        }
+
+        [Fact]
+        public void ASpeciesListFirstInItsLayerIsWrittenIntoTheOneLayerElement()
+        {
+            XDocument doc = XDocument.Load(Shipped("FB_0052_FCCS.xml"));
+            XElement overstory = doc.Descendants("overstory").Single();
+            XElement species = overstory.Element("species");
+            species.Remove();
+            overstory.AddFirst(species);
+            Fuelbed fb = new Fuelbed(TempFile(doc.ToString()));
+            fb.ReadFile();
+            fb.WriteFile();
+
+            List<XElement> written = XDocument.Load(fb.FuelbedFileName).Descendants("overstory").ToList();
+            File.Delete(fb.FuelbedFileName);
+            Assert.Single(written);
+            Assert.Equal("180", written[0].Element("height").Value);
+            Assert.Equal(3, written[0].Descendants("tsn").Count());
+        }
+
+        [Fact]
         public void MetricStemDensityIsCheckedAgainstTheAcreLimitInHectares()
         {
             // 20000 stems/ha is about 8100 stems/acre, well under the 50000/acre limit.
@@ -128,6 +164,7 @@ namespace FFT.Tests
             Assert.Null(row["StemDensity"]);
             row.StemDensity = "130000";
             Assert.NotNull(row["StemDensity"]);
+            Assert.Null(new UnderstoryRep(new[] { "52", "20", "6.1", "1.52", "20000", "12.7", "100 = Tsuga heterophylla" }, true)["StemDensity"]);
         }
 
         [Fact]

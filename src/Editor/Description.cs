@@ -189,7 +189,7 @@ using System.ComponentModel;
         }
 
         /// <summary>
-        /// Checks if all changes in grid are valid
+        /// Checks that every row of the grid holds valid values
         /// </summary>
         /// <returns></returns>
         public bool IsValid()
@@ -197,7 +197,7 @@ using System.ComponentModel;
             bool isValid = true;
             foreach (DescriptionRep cur in _rows)
             {
-                if (cur.IsChanged)
+                if (!cur.IsValid)
                 {
                     isValid = false;
                     break;

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
+using System.Globalization;
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
@@ -334,8 +335,8 @@ namespace FFT.Editor
                 // Written as "Left,Top,Width,Height", the format the constructor splits. A
                 // maximized window is stored as the full primary screen at 0,0.
                 _windowDimensions = WindowState == WindowState.Maximized
-                    ? string.Format("0,0,{0},{1}", SystemParameters.PrimaryScreenWidth, SystemParameters.PrimaryScreenHeight)
-                    : string.Format("{0},{1},{2},{3}", this.Left, this.Top, this.Width, this.Height);
+                    ? string.Format(CultureInfo.InvariantCulture, "0,0,{0},{1}", SystemParameters.PrimaryScreenWidth, SystemParameters.PrimaryScreenHeight)
+                    : string.Format(CultureInfo.InvariantCulture, "{0},{1},{2},{3}", this.Left, this.Top, this.Width, this.Height);
                 // When reached from the Closed event, the window is already closed and not active,
                 // so Close is not called again.
                 if (this.IsActive) Close();
@@ -818,6 +819,7 @@ namespace FFT.Editor
 
                             string tempfile = WriteTempPilefile(piles);
                             string[] loadings = RunCalculator.RunPileCalculator(tempfile);
+                            System.IO.File.Delete(tempfile);
 
                             // Indices 0 to 2 are read before any state changes. A result with
                             // fewer than three values throws into the catch and leaves the row as

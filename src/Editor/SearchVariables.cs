@@ -347,7 +347,7 @@ namespace FFT.Editor
         }
 
         /// <summary>
-        /// Checks if all changes in grid are valid
+        /// Checks that every row of the grid holds valid values
         /// </summary>
         /// <returns></returns>
         public bool IsValid()
@@ -355,7 +355,7 @@ namespace FFT.Editor
             bool isValid = true;
             foreach (SearchVariablesRep cur in _rows)
             {
-                if (cur.IsChanged)
+                if (!cur.IsValid)
                 {
                     isValid = false;
                     break;
