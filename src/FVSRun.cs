@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
 using System.Diagnostics;
+using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Input;
 
@@ -79,9 +80,10 @@ namespace FFT
         /// <returns></returns>
         public int Run(ProcessStartInfo psi, bool ignoreReturn = false, bool setProcessExitHandler = false)
         {
-            // This stays 0 when an exception is caught, so a return of 0 can mean success or a
-            // failed launch. In that case the message box is the only sign of the failure.
-            int exitCode = 0;
+            // This starts at 1 so that a caught exception (e.g. a missing executable) returns a
+            // non-zero result; a finished process replaces it with its own exit code.
+            int exitCode = 1;
+            Process p = null;
 
             // add the quotes since we're going to have more than one argument
             if (!psi.FileName.StartsWith("\""))
@@ -109,7 +111,7 @@ namespace FFT
                 // We'll set it back to the normal cursor at the end of the run
                 Mouse.SetCursor(Cursors.Wait);
 
-                Process p = Process.Start(psi);
+                p = Process.Start(psi);
                 if (p != null)
                 {
                     // The exit handler is attached only on request, because Run already blocks
@@ -125,9 +127,11 @@ namespace FFT
 
                 // Both redirected streams have to be read before WaitForExit, because a child that
                 // writes more than its pipe can hold blocks until the pipe is read. Standard error
-                // is read to the end first, then standard output.
-                _error = p.StandardError.ReadToEnd();
+                // is read in the background while standard output is read here, so a child that
+                // fills either pipe first can't block both sides.
+                Task<string> errorTask = p.StandardError.ReadToEndAsync();
                 _out = p.StandardOutput.ReadToEnd();
+                _error = errorTask.Result;
                 p.WaitForExit();
                 exitCode = p.ExitCode;
 
@@ -155,8 +159,12 @@ namespace FFT
             finally
             {
                 // This runs on every path, including after an exception or a failure dialog, so
-                // the wait cursor never stays after the call.
+                // the wait cursor never stays after the call and the process handles are freed.
                 Mouse.SetCursor(_defaultCursor);
+                if (p != null)
+                {
+                    p.Dispose();
+                }
             }
 
             return exitCode;

@@ -5,6 +5,7 @@ using System.Text;
 using System.IO;
 using System.Windows;
 using System.Diagnostics;
+using System.Threading.Tasks;
 using System.Windows.Media.TextFormatting;
 
 namespace FFT
@@ -276,9 +277,13 @@ namespace FFT
 
             psi.WorkingDirectory = cwd;
             Process proc = Process.Start(psi);
-            proc.StandardError.ReadToEnd();
+            // Standard error is drained in the background while standard output is read, so a
+            // child that fills either pipe can't block both sides.
+            Task<string> errorTask = proc.StandardError.ReadToEndAsync();
             proc.StandardOutput.ReadToEnd();
+            errorTask.Wait();
             proc.WaitForExit();
+            proc.Dispose();
 
             WindowUtils.FTTrace("...exiting RunConsumeEmpty.");
         }
