@@ -111,8 +111,9 @@ namespace FFT
             }
 
             // Keeps only the rows before the first one below the cut; that row and everything
-            // after it are dropped. With no cut every row is kept.
-            return dt.AsEnumerable().Take(index).CopyToDataTable();
+            // after it are dropped. With no cut the table is returned whole, which also covers a
+            // table with no rows (CopyToDataTable throws on an empty sequence).
+            return index < dt.Rows.Count ? dt.AsEnumerable().Take(index).CopyToDataTable() : dt;
         }
     }
 }

@@ -135,6 +135,7 @@ namespace FFT.Tests
             Func<DataTable, DataTable> trim = ResultsHelpers.TrimAtThreshold(ResultsHelpers.TrimFEPSOutput, Constants.FEPS_CO2_CUTOFF_PERCENTAGE);
             Assert.Equal(30, trim(FepsTable(30, 5)).Rows.Count);
             Assert.Equal(25, trim(FepsTable(30, 5, 25, 27)).Rows.Count);
+            Assert.Empty(trim(FepsTable(0)).Rows);
         }
 
         [Fact]
