@@ -127,9 +127,11 @@ namespace FFT
                 // Must match the manifest resource name of the embedded file: namespace, folder
                 // and file name joined by dots.
                 string filepath = string.Format(@"FFT.files.{0}.ev",name);
-                Stream s = Assembly.GetExecutingAssembly().GetManifestResourceStream(filepath);
-                EnvironmentalVariablesScenario evs = new EnvironmentalVariablesScenario(s);
-                _evCollection.Add(new Tuple<string,EnvironmentalVariablesScenario>(evs.evName, evs));
+                using (Stream s = Assembly.GetExecutingAssembly().GetManifestResourceStream(filepath))
+                {
+                    EnvironmentalVariablesScenario evs = new EnvironmentalVariablesScenario(s);
+                    _evCollection.Add(new Tuple<string,EnvironmentalVariablesScenario>(evs.evName, evs));
+                }
             }
 
             DirectoryInfo di = new DirectoryInfo(AppDomain.CurrentDomain.BaseDirectory);
@@ -733,9 +735,9 @@ namespace FFT
             et.WriteEVReportData();
             Results r = new Results(_useMetric, thisType);
             r.Owner = this;
-            // FEPS results get the stop hour plus one, so "17" is passed as "18". Int32.Parse
-            // throws if firestop is empty or not a whole number.
-            r.FireStop = (Int32.Parse(_formEV.firestop) + 1).ToString();
+            // FEPS results get the stop hour plus one, so "17" is passed as "18". The hour is
+            // parsed as a number, as its validator reads it, so a valid "17.5" gives "18.5".
+            r.FireStop = (Double.Parse(_formEV.firestop) + 1).ToString();
             r.ShowDialog();
         }
 
@@ -758,7 +760,7 @@ namespace FFT
             {
                 ok = saveEV(true);
             }
-            else if (null == _formEV.evFile && !RESERVED_NAMES.Contains(_evRep.EVName))
+            else if ((null == _formEV || null == _formEV.evFile) && !RESERVED_NAMES.Contains(_evRep.EVName))
             {
                 ok = saveEV(true);
             }
@@ -801,7 +803,7 @@ namespace FFT
                         }
                         catch (IOException ex)
                         {
-                            Console.WriteLine(ex.Message);
+                            MessageBox.Show(String.Format("'{0}' could not be deleted: {1}", _formEV.evName, ex.Message), "Scenario not deleted");
                             return;
                         }
                     }
