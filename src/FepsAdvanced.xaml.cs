@@ -40,8 +40,8 @@ namespace FFT
 
         public Tuple<string, string, string> Files
         {
-            // Reads the stored paths, which only ever hold files that existed when they were
-            // assigned.
+            // Reads the paths as shown in the boxes; OK is enabled only while all three were
+            // existing files when last typed or browsed.
             get { return new Tuple<string, string, string>(_rep.MainInputFile, _rep.DiurnalInputFile, _rep.GrowthInputFile); }
         }
 
@@ -111,7 +111,7 @@ namespace FFT
 
         /// <summary>
         /// Defaults point at the FEPS results folder under the current directory. A default that is
-        /// not on disk is not stored.
+        /// not on disk is shown but flagged missing, so OK stays disabled.
         /// </summary>
         public FepsAdvancedRep()
         {
@@ -129,13 +129,10 @@ namespace FFT
             get { return _mainInputFile.file; }
             set
             {
-                // A path that does not exist is ignored: the previous path and its exists flag are
-                // kept.
-                if (File.Exists(value))
-                {
-                    _mainInputFile.file = value;
-                    _mainInputFile.exists = true;
-                }
+                // Every path is stored, so the one used is the one shown; one that does not exist
+                // clears its flag and with it OK.
+                _mainInputFile.file = value;
+                _mainInputFile.exists = File.Exists(value);
             }
         }
 
@@ -144,11 +141,8 @@ namespace FFT
             get { return _diurnalFile.file; }
             set
             {
-                if (File.Exists(value))
-                {
-                    _diurnalFile.file = value;
-                    _diurnalFile.exists = true;
-                }
+                _diurnalFile.file = value;
+                _diurnalFile.exists = File.Exists(value);
             }
         }
 
@@ -157,18 +151,15 @@ namespace FFT
             get { return _growthFile.file; }
             set
             {
-                if (File.Exists(value))
-                {
-                    _growthFile.file = value;
-                    _growthFile.exists = true;
-                }
+                _growthFile.file = value;
+                _growthFile.exists = File.Exists(value);
             }
         }
 
         public bool IsValid {
             get
             {
-                // The OK button is enabled only when all three flags have been set by an existing
+                // The OK button is enabled only when the path last set in each box is an existing
                 // file.
                 return _mainInputFile.exists && _diurnalFile.exists && _growthFile.exists;
             }

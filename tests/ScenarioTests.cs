@@ -139,6 +139,19 @@ namespace FFT.Tests
         }
 
         [Fact]
+        public void FepsFileBoxKeepsATypedMissingPathAndIsInvalid()
+        {
+            string file = Path.GetTempFileName();
+            FepsAdvancedRep rep = new FepsAdvancedRep();
+            rep.MainInputFile = rep.DiurnalInputFile = rep.GrowthInputFile = file;
+            Assert.True(rep.IsValid);
+            rep.MainInputFile = file + ".missing";
+            File.Delete(file);
+            Assert.Equal(file + ".missing", rep.MainInputFile);
+            Assert.False(rep.IsValid);
+        }
+
+        [Fact]
         public void EnabledEmptyRequiredFieldIsAnErrorAndADisabledOneIsNot()
         {
             EVRepClass rep = new EVRepClass();
