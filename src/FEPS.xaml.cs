@@ -97,7 +97,8 @@ namespace FFT
             FireSize = "1";
             Sunrise = "4";
             Midday = "11";
-            Sunset = "7";
+            // Hours are on the 24-hour scale the validators use (1 to 23), so 7 p.m. is 19.
+            Sunset = "19";
 
             AirTempMin = "0";
             AirTempMax = "0";
