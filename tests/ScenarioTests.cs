@@ -135,6 +135,20 @@ namespace FFT.Tests
             Func<DataTable, DataTable> trim = ResultsHelpers.TrimAtThreshold(ResultsHelpers.TrimFEPSOutput, Constants.FEPS_CO2_CUTOFF_PERCENTAGE);
             Assert.Equal(30, trim(FepsTable(30, 5)).Rows.Count);
             Assert.Equal(25, trim(FepsTable(30, 5, 25, 27)).Rows.Count);
+            Assert.Empty(trim(FepsTable(0)).Rows);
+        }
+
+        [Fact]
+        public void FepsFileBoxKeepsATypedMissingPathAndIsInvalid()
+        {
+            string file = Path.GetTempFileName();
+            FepsAdvancedRep rep = new FepsAdvancedRep();
+            rep.MainInputFile = rep.DiurnalInputFile = rep.GrowthInputFile = file;
+            Assert.True(rep.IsValid);
+            rep.MainInputFile = file + ".missing";
+            File.Delete(file);
+            Assert.Equal(file + ".missing", rep.MainInputFile);
+            Assert.False(rep.IsValid);
         }
 
         [Fact]
