@@ -227,7 +227,7 @@ namespace FFT
             }
             float val = float.Parse(convertMe, CultureInfo.CurrentCulture.NumberFormat);
             val -= 32.0f;
-            return isMetric?Conversions.Converter(val.ToString(), 0.55556f):convertMe;
+            return Conversions.Converter(val.ToString(), 0.55556f);
         }
 
         /// <summary>
